@@ -1,0 +1,192 @@
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+public class AuthenticateInterface : MonoBehaviour
+{
+    private bool debug = false;                                                 // Debugging?
+
+    public enum STATUS
+    {
+        WAITING,
+        READY,              // Connection info ready to be used.
+
+        LOGIN_REQUEST,
+        PLAY_SERVICES_INIT,
+        LOGIN_IN_PROGRESS,
+
+        CREATE_REQUEST,
+        CREATE_IN_PROGRESS,
+
+        AUTHENTICATED,      // Connected as a member.
+        INVALID_ID,
+        FAILED,
+    };
+    public static STATUS status;
+    public static GoogleCloudInterface.ERROR_CODE error_code;
+
+    public bool googlePlay = false;
+
+    //----------------------------------------------------------
+
+    private void Awake()
+    {
+        if (instance != null)
+        {
+            Debug.LogError("Not a null singleton!");
+        }
+        instance = this;
+
+        googlePlay = (PlayerPrefs.GetInt("GPSAuthent", 0) == 1); //no GPS by default
+    }
+
+    //----------------------------------------------------------
+
+    private void FixedUpdate()
+    {
+        if (status == STATUS.READY)
+        {
+            if (GoogleCloudInterface.instance.HasToken())
+            {
+                if (debug)
+                {
+                    Debug.Log("Token already available, no need to login!");
+                    Debug.Log("Login : " + Game.instance.gameData.user.ID);
+                }
+
+                status = STATUS.AUTHENTICATED;
+
+                Game.instance.StartCoroutine(GoogleCloudInterface.instance.GetConfig());
+                Game.instance.StartCoroutine(GoogleCloudInterface.instance.GetUserInfo());
+            }
+            else
+            {
+                status = STATUS.LOGIN_REQUEST;
+            }
+        }
+        else if (status == STATUS.CREATE_REQUEST)
+        {
+            status = STATUS.CREATE_IN_PROGRESS;
+
+            IAPInterface.instance.ShowPromoDialog();
+
+            StartCoroutine(GoogleCloudInterface.instance.CreateAccount(Game.instance.gameData.user.ID,
+                Game.instance.gameData.user.password));
+        }
+        else if (status == STATUS.LOGIN_REQUEST)
+        {
+            if (PushInterface.status == PushInterface.STATUS.READY || Time.time > 10f)
+            {
+                if (googlePlay)
+                {
+                    ConnectWithPlayServices();
+                }
+                else
+                {
+                    Connect();
+                }
+            }
+        }
+    }
+
+    //----------------------------------------------------------
+
+    public void Connect()                                       // Connect to my game server API.
+    {
+        if (debug) Debug.Log("Connect");
+        status = STATUS.LOGIN_IN_PROGRESS;
+
+        if (debug) Debug.Log("Game.instance.gameData.user.name=" + Game.instance.gameData.user.name);
+        if (string.IsNullOrEmpty(Game.instance.gameData.user.ID))
+        {
+            Game.instance.gameData.user.ID = NativeInterface.instance.GetAndroidID();
+        }
+        if (string.IsNullOrEmpty(Game.instance.gameData.user.ID) ||
+            Game.instance.gameData.user.ID == "cd9e459ea708a948d5c2f5a6ca8838cf" ||
+            Game.instance.gameData.user.ID.Length < 4 ||
+            Game.instance.gameData.user.ID == "0000000000000000")
+        {
+            PlayerPrefs.DeleteKey("userID");
+            Game.instance.gameData.user.ID = System.Guid.NewGuid().ToString();
+        }
+        NativeInterface.instance.androidID = Game.instance.gameData.user.ID;
+
+        string pass = Game.instance.gameData.user.ID;
+
+        if (pass.Length > 15)
+        {
+            pass = pass.Substring(0, 16);
+        }
+
+        pass = pass.Replace('a', '%').Replace('s', '=').Replace('i', '§') + "$!$";
+        pass = Encoder.CalculateMD5Hash(pass);
+
+        Game.instance.gameData.user.password = pass;
+
+        Game.instance.gameData.Save();                                     // Remember the user ID.
+
+        if (debug) Debug.Log("Try to log with ID : " + Game.instance.gameData.user.ID);
+
+        StartCoroutine(GoogleCloudInterface.instance.Login(
+            Game.instance.gameData.user.ID,
+            Game.instance.gameData.user.password));
+    }
+
+    //----------------------------------------------------------
+
+    public void ConnectWithPlayServices()
+    {
+        if (debug)
+        {
+            var st = UnityEngine.StackTraceUtility.ExtractStackTrace();
+            Debug.Log(st);
+            Debug.Log("ConnectWithPlayServices();");
+        }
+        if (!Social.localUser.authenticated)
+        {
+            status = STATUS.PLAY_SERVICES_INIT;
+
+            Social.localUser.Authenticate((bool success) =>
+            {
+                if (debug) Debug.Log("Social.localUser.Authenticate done " + success);
+                if (success)
+                {
+                    if (debug) Debug.Log("GPS: User ID " + Social.localUser.id);
+                    if (debug) Debug.Log("GPS: User userName " + Social.localUser.userName);
+
+                    Game.instance.gameData.user.ID = Social.localUser.id;
+                    if (Game.instance.gameData.user.name == string.Empty)
+                    {
+                        Game.instance.gameData.user.name = Social.localUser.userName;
+                    }
+
+                    googlePlay = true;
+                }
+                else
+                {
+                    googlePlay = false;
+                }
+
+                Connect();
+            });
+        }
+        else
+        {
+            googlePlay = true;
+            Connect();
+        }
+    }
+
+    //----------------------------------------------------------
+
+    public static AuthenticateInterface instance = null;
+
+    public const string achievementPlayYourFirstLevel = "ACHIEVEMENT_ID_PLAY_FIRST_LEVEL";
+    public const string achievementFinishTheSeason1 = "ACHIEVEMENT_ID_FINISH_SEASON_1";
+    public const string achievementCreateYourOwnLevel = "ACHIEVEMENT_ID_CREATE_OWN_LEVEL";
+    public const string achievementShareYourOwnLevelWithYourFiends = "ACHIEVEMENT_ID_SHARE_OWN_LEVEL";
+    public const string achievementValidateAnUntestedLevel = "ACHIEVEMENT_ID_VALIDATE_UNTESTED_LEVEL";
+
+    public void UnlockAchievment(string code)
+    {
+    }
+}

@@ -1,0 +1,8 @@
+public enum BULLE_TYPE
+{
+    KILL_BLUE,
+    ESCAPE,
+    STRING,
+    NONE,
+    INVALID
+}

@@ -1,0 +1,7 @@
+public enum COLLISION_TYPE
+{
+    COL_2D_POLYGON = 0,
+    COL_2D_EDGE = 1 , 
+    COL_3D,
+    DEFAULT_VALUE = COL_2D_EDGE
+}

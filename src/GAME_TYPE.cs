@@ -1,0 +1,7 @@
+public enum GAME_TYPE
+{
+    MARIO = 0,
+    BALL = 1,
+    ALL = 2,
+    COUNT = 3
+}

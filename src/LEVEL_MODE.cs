@@ -1,0 +1,8 @@
+public enum LEVEL_MODE
+{
+    MARIO_LEAVE_SHEET = 0,
+    MARIO_KILL_ALL_BLUE,
+    BALL_ESCAPE,
+    BALL_TOUCH_ONE_BLUE,
+    NONE
+}

@@ -1,0 +1,22 @@
+public enum LIST_LEVEL_TYPE
+{
+    LOCAL,
+    CAMPAIGN,
+    
+    CLOUD_EASY,
+    CLOUD_NORMAL,
+    CLOUD_HARD,
+    CLOUD_FAVORITES,
+
+    CLOUD_TOP,
+    CLOUD_TOP_EASY,
+    CLOUD_TOP_NORMAL,
+    CLOUD_TOP_HARD,
+
+    NONE,
+    UNRATED,
+    SEARCH,
+    ALL ,
+    UNTESTED,
+    CUSTOM
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class MoveUp : MonoBehaviour {
+
+    public Vector3 pos;
+    RectTransform rt;
+
+    void Start()
+    {
+        rt = GetComponent<RectTransform>();
+    }
+
+    void FixedUpdate()
+    {
+        rt.anchoredPosition *= 0.9f;
+
+        pos = rt.anchoredPosition;
+    }
+}

@@ -1,0 +1,20 @@
+public enum PLAYER_TYPE
+{
+    STICKMAN = 0 ,
+    ANIMAL_DOG = 1,
+    GARCON = 2,
+    DROID = 3,
+    ANIMAL_BEAR = 4,
+    DINO = 5,
+    ANIMAL_CAT = 6,
+    CHAT = 7,
+    ANIMAL_FOX = 8,
+    ALICE = 9 ,
+    ANIMAL_PANDA = 10,
+    ANIMAL_PENG = 11,
+    ANIMAL_RABBIT = 12,
+    DINO3D = 13 ,
+    COUNT = 14,
+    NOEL = 15,
+    INVALID = 16,
+}

@@ -1,0 +1,20 @@
+public enum POWER_TYPE
+{
+    BIG_JUMP = 0,
+    ADD_BLUE,
+    BLACKER,
+    DOUBLE_ME,
+    BOUNCER,
+    GRAVITY_CHANGE,
+    DOUBLE_LIFE,
+    FIRE_BLUE,
+    CHANGE_SIZE,
+    SHIELD,
+    FPS_VIEW,
+    FIRE_RED,
+    FLY,
+    TELEPORT_CHANGE,
+    FREEZE_TIME,
+    COUNT,
+    NONE
+}

@@ -1,0 +1,5 @@
+public enum SKIN_MODE
+{
+    TEXTURES = 0 ,
+    OBJECT = 1
+}

@@ -1,0 +1,116 @@
+using UnityEngine;
+using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Security.Cryptography;
+using System.Text;
+
+public class Serializer
+{
+    public static bool Save(string filename, object obj)
+    {
+        try
+        {
+            Stream s = File.Open(filename, FileMode.Create);
+            BinaryFormatter b = new BinaryFormatter();
+            b.Serialize(s, obj);
+            s.Close();
+            return true;
+        }
+        catch
+        {
+            return false;
+        }
+    }
+
+    public static byte[] GetBytes(object obj)
+    {
+        MemoryStream stream = new MemoryStream();
+        BinaryFormatter b = new BinaryFormatter();
+        b.Serialize(stream, obj);
+        return stream.ToArray();
+    }
+
+    public static T LoadFile<T>(string filename)
+    {
+        if(File.Exists(filename) == false)
+            throw new Exception("file not exist " + filename);
+
+        Stream s = File.OpenRead(filename);
+
+        if (s == null)
+            throw new Exception("Cannot open stream " + filename);
+
+        try
+        {
+            BinaryFormatter b = new BinaryFormatter();
+            T t = (T)b.Deserialize(s);
+            s.Close();
+            return t;
+        }
+        catch (Exception ex)
+        {
+            if (s != null)
+                s.Close();
+            throw ex;
+        }
+    }
+
+
+
+    #region SECURITY FUNCTION
+
+    public static string CalculateMD5Hash(string input)
+    {
+		if (string.IsNullOrEmpty(input))
+			return string.Empty;
+
+		byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(input);
+		using (MD5 md5 = MD5.Create ())
+		{
+			if (null == md5) {
+				Debug.LogError ("Cannot Create MD5 => Check Strip");
+				return string.Empty;
+			}
+
+			byte[] hash = md5.ComputeHash (inputBytes);	
+ 				
+        // step 2, convert byte array to hex string
+        StringBuilder sb = new StringBuilder();
+        for (int i = 0; i < hash.Length; i++)
+        {
+            sb.Append(hash[i].ToString("X2"));
+        }
+
+        return sb.ToString();
+		}
+    }
+
+    public static string CalculateSHA512Hash(string input)
+    {
+        SHA512 md5 = SHA512Managed.Create();
+        byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(input);
+        byte[] hash = md5.ComputeHash(inputBytes);
+
+        // step 2, convert byte array to hex string
+        StringBuilder sb = new StringBuilder();
+        for (int i = 0; i < hash.Length; i++)
+        {
+            sb.Append(hash[i].ToString("X2"));
+        }
+        return sb.ToString();
+    }
+
+    public static string Base64Encode(string plainText)
+    {
+        var plainTextBytes = System.Text.Encoding.UTF8.GetBytes(plainText);
+        return System.Convert.ToBase64String(plainTextBytes);
+    }
+
+    public static string Base64Decode(string base64EncodedData )
+    {
+        var base64EncodedBytes = System.Convert.FromBase64String(base64EncodedData);
+        return System.Text.Encoding.UTF8.GetString(base64EncodedBytes);
+    }
+    #endregion
+}
