@@ -118,7 +118,7 @@ public class Access_ChoosePlayer : MonoBehaviour {
             int current_width = 0;
             playersList = new List<Access_SelectPlayer>();
 
-            for (PLAYER_TYPE playerType = PLAYER_TYPE.STICKMAN; playerType < PLAYER_TYPE.SIZE; playerType++)
+            for (PLAYER_TYPE playerType = PLAYER_TYPE.STICKMAN; playerType < PLAYER_TYPE.COUNT; playerType++)
             {
                 PlayerControlMario playerControl = PlayerInterface.instance.FindPlayer(playerType);
 
@@ -266,7 +266,7 @@ public class Access_ChoosePlayer : MonoBehaviour {
                         GameFlowService.instance.Relock(powerType);
                     }
 
-                    for (PLAYER_TYPE playerType = PLAYER_TYPE.STICKMAN; playerType < PLAYER_TYPE.SIZE; playerType++)
+                    for (PLAYER_TYPE playerType = PLAYER_TYPE.STICKMAN; playerType < PLAYER_TYPE.COUNT; playerType++)
                     {
                         PlayerControlMario playerControl = PlayerInterface.instance.FindPlayer(playerType);
                         foreach(Skin s in playerControl.skins)
@@ -287,7 +287,7 @@ public class Access_ChoosePlayer : MonoBehaviour {
             }
 
             if (GUI.Button(Game.MyRect(210, 445, 95, 30), "CHECK")){
-                for (PLAYER_TYPE playerType = PLAYER_TYPE.STICKMAN; playerType < PLAYER_TYPE.SIZE; playerType++)
+                for (PLAYER_TYPE playerType = PLAYER_TYPE.STICKMAN; playerType < PLAYER_TYPE.COUNT; playerType++)
                 {
                     PlayerControlMario playerControl = PlayerInterface.instance.FindPlayer(playerType);
                     foreach (Skin s in playerControl.skins)

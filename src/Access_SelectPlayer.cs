@@ -154,7 +154,7 @@ public class Access_SelectPlayer : MonoBehaviour
                 }
             }
 
-            if (playerControlMario.type == PLAYER_TYPE.BLUEKAT ||
+            if (playerControlMario.type == PlayerInterface.DEFAULT_PLAYER_TYPE ||
                 GameFlowService.instance.IsUnlocked(Unlocking.GetUnlockName(playerControlMario.type)))
             {
                 gameObject_coin.SetActive(false);

@@ -2,15 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// Roles are different because allow specific featured to some class roles
-[Serializable]
-public enum USER_ROLE {
-	INVALID,
-	BASIC,
-	MODERATOR,
-	ADMIN
-}
-
 public class DescUser  {
 	public string name;
 	public string ID;
@@ -114,7 +105,7 @@ public class LevelStat {
 	public float score;
 	public string userName;
 	public string userID;
-	public Level.DIFFICULTY vote;
+	public PW_Level.DIFFICULTY vote;
 	public float rating;
 	public bool like;
 	[NonSerialized]

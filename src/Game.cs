@@ -108,7 +108,7 @@ public class Game : MonoBehaviour {
 	/// </summary>
 	public static USER_ROLE GetUserRole(string roleStr)
 	{
-		for(USER_ROLE ur = USER_ROLE.USER; ur<USER_ROLE.MAX; ur++)
+		for(USER_ROLE ur = USER_ROLE.USER; ur<USER_ROLE.COUNT; ur++)
 		{
 			if(roleStr == ur.ToString())
 				return ur;

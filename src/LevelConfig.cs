@@ -110,6 +110,11 @@ public class LevelConfig
 		}
 
 	}
+	public enum TOUCH_TYPE
+	{
+		TOUCH_PLAYER = 4
+	}
+
 	// Action d'un bloc sur un hero
 	public enum TOUCH_ACTION
 	{

@@ -17,4 +17,5 @@ public enum PLAYER_TYPE
     COUNT = 14,
     NOEL = 15,
     INVALID = 16,
+    SPACEBOY,
 }

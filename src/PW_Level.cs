@@ -73,7 +73,7 @@ public class PW_Level
 	public string							name;
 	public PW_Color							color					= null;
 	public string							description;
-	public Level.DIFFICULTY					difficulty;
+	public PW_Level.DIFFICULTY					difficulty;
 	public LevelConfig						config					= new LevelConfig (LEVEL_MODE.MARIO_LEAVE_SHEET);
 
 	// Stats
@@ -128,7 +128,7 @@ public class PW_Level
 		_id = System.Guid.NewGuid().ToString("N").Substring(0,10);
 
 		description = string.Empty;
-		difficulty = Level.DIFFICULTY.UNTESTED;
+		difficulty = PW_Level.DIFFICULTY.UNTESTED;
 		name = string.Empty;
 		zoom = 1f;
 
@@ -207,12 +207,20 @@ public class PW_Level
 		return STATUS.INVALID;
 	}
 
-	public static Level.DIFFICULTY GetDifficulty (string difficultyStr)
+	public static string ToHex (string str)
 	{
-		for (Level.DIFFICULTY i = 0; i < Level.DIFFICULTY.COUNT; i++)
+		string text = string.Empty;
+		foreach (char c in str)
+			text += ((int)c).ToString ("x2");
+		return text;
+	}
+
+	public static PW_Level.DIFFICULTY GetDifficulty (string difficultyStr)
+	{
+		for (PW_Level.DIFFICULTY i = 0; i < PW_Level.DIFFICULTY.COUNT; i++)
 			if (difficultyStr == i.ToString ())
 				return i;
-		return Level.DIFFICULTY.COUNT;
+		return PW_Level.DIFFICULTY.COUNT;
 	}
 
 	// ===================================================================

@@ -434,7 +434,7 @@ public class PlayerControlMario : PlayerControl
 			groundNormal = -Physics2D.gravity.normalized;
 			if(IsGrounded() && Time.time - _upTime > 0.4f)
 			{
-				if(playerPower == POWER_TYPE.SUPER_JUMP)
+				if(playerPower == POWER_TYPE.BIG_JUMP)
 				{
 					if(powerUnlocked)
 					{
@@ -458,7 +458,7 @@ public class PlayerControlMario : PlayerControl
 			}
 			else // fly
 			{
-				if(playerPower == POWER_TYPE.SUPER_JUMP)
+				if(playerPower == POWER_TYPE.BIG_JUMP)
 				{
 					if(powerUnlocked)
 					{

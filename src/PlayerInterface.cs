@@ -10,17 +10,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// NOT_IOS shows the character on every platform except iPhone, including the editor.
-/// </summary>
-public enum PLAYER_SCOPE
-{
-    ALL,
-    ANDROID_ONLY,
-    IOS_ONLY,
-    NOT_IOS
-};
-
 public class PlayerInterface : MonoBehaviour
 {
     private bool debug = false;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.IO;
-using Stores;
 
 public class StateBuildTakePicture : StateProcess
 {

@@ -485,7 +485,7 @@ public class StateConfig : StateProcess
                     GameFlowService.instance.Relock(FLOW.SILVER_VERSION);
 
                     // Back to user
-                    if (Game.instance.gameData.user.role == USER_ROLE.NO_ADS)
+                    if (Game.instance.gameData.user.role == USER_ROLE.USER)
                     {
                         Game.instance.gameData.user.role = USER_ROLE.USER_FREE;
                         Game.instance.StartCoroutine(GoogleCloudInterface.instance.SaveUserType());
@@ -514,7 +514,7 @@ public class StateConfig : StateProcess
                     GameFlowService.instance.Relock(FLOW.GOLD_VERSION);
 
                     // Back to user
-                    if (Game.instance.gameData.user.role == USER_ROLE.NO_ADS)
+                    if (Game.instance.gameData.user.role == USER_ROLE.USER)
                     {
                         Game.instance.gameData.user.role = USER_ROLE.USER_FREE;
                         Game.instance.StartCoroutine(GoogleCloudInterface.instance.SaveUserType());

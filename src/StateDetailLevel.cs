@@ -381,15 +381,15 @@ public class StateDetailLevel:StateProcess {
 		gameObject_dialogSelectDifficulty.SetActive (!gameObject_dialogSelectDifficulty.activeInHierarchy);
 	}
 	public void OnClickSetDifficultyEasy () {
-		level.difficulty = Level.DIFFICULTY.EASY;
+		level.difficulty = PW_Level.DIFFICULTY.EASY;
 		gameObject_dialogSelectDifficulty.SetActive (false);
 	}
 	public void OnClickSetDifficultyNormal () {
-		level.difficulty = Level.DIFFICULTY.NORMAL;
+		level.difficulty = PW_Level.DIFFICULTY.NORMAL;
 		gameObject_dialogSelectDifficulty.SetActive (false);
 	}
 	public void OnClickSetDifficultyHard () {
-		level.difficulty = Level.DIFFICULTY.HARD;
+		level.difficulty = PW_Level.DIFFICULTY.HARD;
 		gameObject_dialogSelectDifficulty.SetActive (false);
 	}
 
@@ -401,13 +401,13 @@ public class StateDetailLevel:StateProcess {
 	public void RefreshDifficulty () {
 		Transform t = gameObject_dialogSelectDifficulty.transform.Find("Button_Easy");
 		Button b = t.GetComponent<Button>();
-		b.image.color = level.difficulty==Level.DIFFICULTY.EASY? Color.red : Color.white;
+		b.image.color = level.difficulty==PW_Level.DIFFICULTY.EASY? Color.red : Color.white;
 		t = gameObject_dialogSelectDifficulty.transform.Find("Button_Medium");
 		b = t.GetComponent<Button>();
-		b.image.color = level.difficulty==Level.DIFFICULTY.NORMAL? Color.red : Color.white;
+		b.image.color = level.difficulty==PW_Level.DIFFICULTY.NORMAL? Color.red : Color.white;
 		t = gameObject_dialogSelectDifficulty.transform.Find("Button_Hard");
 		b = t.GetComponent<Button>();
-		b.image.color = level.difficulty==Level.DIFFICULTY.HARD? Color.red : Color.white;
+		b.image.color = level.difficulty==PW_Level.DIFFICULTY.HARD? Color.red : Color.white;
 	}
 
 	public void OnClickShare () {

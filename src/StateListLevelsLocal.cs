@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using UnityEngine.Events;
 
-using BelbenorTools;
 
 
 public class StateListLevelsLocal : StateProcess

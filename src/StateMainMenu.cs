@@ -59,11 +59,11 @@ public class StateMainMenu : StateProcess {
 		text_dialogQuitYes.text = Local.Get ("YES");
 		text_dialogQuitNo.text = Local.Get ("NO");
 
-		if (AuthenticateInterface.status == AuthenticateInterface.STATUS.NOT_CONNECTED) {
+		if (AuthenticateInterface.status == AuthenticateInterface.STATUS.WAITING) {
 			AuthenticateInterface.status = AuthenticateInterface.STATUS.READY;
 		}
 
-		if (Game.instance.gameData.user.role == USER_ROLE.VISITOR) {
+		if (Game.instance.gameData.user.role == USER_ROLE.GUEST) {
 			if (GameFlowService.instance.IsUnlocked(FLOW.SILVER_VERSION) == false) {
 				GameFlowService.instance.Unlock(FLOW.SILVER_VERSION);
 			}
@@ -196,7 +196,7 @@ public class StateMainMenu : StateProcess {
 		} else {
 			if (!schemeSecondCall) { // Just once
 				schemeSecondCall = true;
-				schemeInviteLevelID = Level.ToHex (schemeInviteLevelID);
+				schemeInviteLevelID = PW_Level.ToHex (schemeInviteLevelID);
 				Game.instance.StartCoroutine (GoogleCloudInterface.instance.GetLevelSearch (schemeInviteLevelID));
 			}
 		}

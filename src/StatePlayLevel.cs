@@ -387,9 +387,9 @@ public class StatePlayLevel : StateProcess
 				if(level != null)
 				{
                     currentProfile = null;
-					if(level.type == LIST_LEVEL_TYPE.OFFLINE)
+					if(level.type == LIST_LEVEL_TYPE.LOCAL)
 					{
-                        if (playerControlScript.type == POWER_TYPE.NORMAL || !playerControlScript.powerUnlocked)
+                        if (playerControlScript.playerPower == POWER_TYPE.NONE || !playerControlScript.powerUnlocked)
 						{
                             level.runs++;
 						}
@@ -434,7 +434,7 @@ public class StatePlayLevel : StateProcess
 
 		if(level.config.mode == LEVEL_MODE.BALL_TOUCH_ONE_BLUE 
 			&& player != null && playerControlScript!=null 
-			&& playerControlScript.previousTouch == TOUCH_PLATEFORM_EFFECT.RETRACT)
+			&& playerControlScript.previousTouch == PW_Shape.SHAPE_TYPE.BLUE)
 		{
 			SetVictory();
 		}
@@ -473,7 +473,7 @@ public class StatePlayLevel : StateProcess
 		{
 			level.ClearMeshes();
 			// We keep the campaign level in memory
-			if(level.type != LIST_LEVEL_TYPE.OFFLINE)
+			if(level.type != LIST_LEVEL_TYPE.LOCAL)
 			{
 				level = null;
 				CameraZoom.instance.SetLevel(null);
@@ -575,7 +575,7 @@ public class StatePlayLevel : StateProcess
 	{
 		AudioInterface.PlayAudio( AUDIO_TYPE.AUDIO_05_MENU_BACKWARD );
         currentProfile = null;
-        if (level == null || level.type == LIST_LEVEL_TYPE.OFFLINE)
+        if (level == null || level.type == LIST_LEVEL_TYPE.LOCAL)
         {
             if(playScenario != null && playScenario.fromProcess != null)
             {

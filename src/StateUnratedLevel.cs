@@ -268,17 +268,17 @@ public class StateUnratedLevel : StateProcess
 
 	public void OnClickSetDifficultyEasy()
 	{
-		level.difficulty = Level.DIFFICULTY.EASY;
+		level.difficulty = PW_Level.DIFFICULTY.EASY;
 		SetVote(level.difficulty);
 	}
 	public void OnClickSetDifficultyNormal()
 	{
-		level.difficulty = Level.DIFFICULTY.NORMAL;
+		level.difficulty = PW_Level.DIFFICULTY.NORMAL;
 		SetVote(level.difficulty);
 	}
 	public void OnClickSetDifficultyHard()
 	{
-		level.difficulty = Level.DIFFICULTY.HARD;
+		level.difficulty = PW_Level.DIFFICULTY.HARD;
 		SetVote(level.difficulty);
 	}
 	public void OnClickSetDifficultyClose()
@@ -304,7 +304,7 @@ public class StateUnratedLevel : StateProcess
 		if (level != null)
 		{
 			listTestedLevels.Enqueue(level._id);
-			SetVote(Level.DIFFICULTY.REJECTED);
+			SetVote(PW_Level.DIFFICULTY.REJECTED);
 		}
 		gameObject_dialogRejectValidation.SetActive(false);
 	}
@@ -313,7 +313,7 @@ public class StateUnratedLevel : StateProcess
 		gameObject_dialogRejectValidation.SetActive(false);
 	}
 
-	private void SetVote(Level.DIFFICULTY difficulty)
+	private void SetVote(PW_Level.DIFFICULTY difficulty)
 	{
 		//Record success only once
 		if (!PlayerPrefs.HasKey("ValidateLevel"))

@@ -702,7 +702,7 @@ public class StateVictory : StateProcess
 		{
 			SteamInterface.Instance.UnlockAchievement(39);
 		}
-		if (level.difficulty == Level.DIFFICULTY.HARD)
+		if (level.difficulty == PW_Level.DIFFICULTY.HARD)
 		{
 			SteamInterface.Instance.UnlockAchievement(31);
 			if ((float)level.myRating == 3f)

@@ -1,5 +1,0 @@
-public enum SKIN_MODE
-{
-    TEXTURES = 0 ,
-    OBJECT = 1
-}
