@@ -414,8 +414,8 @@ namespace GameServer
 				int headEnd = IndexOf(body, blank, start);
 				string head = Encoding.UTF8.GetString(body, start, headEnd - start);
 				byte[] content = body.Skip(headEnd + 4).Take(next - 2 - (headEnd + 4)).ToArray();
-				string name = Regex.Match(head, "name=\"([^\"]*)\"").Groups[1].Value;
-				Match filename = Regex.Match(head, "filename=\"([^\"]*)\"");
+				string name = Regex.Match(head, "[; ]name=\"?([^\";\r\n]*)").Groups[1].Value;
+				Match filename = Regex.Match(head, "filename=\"?([^\";\r\n]*)");
 				if (filename.Success)
 					files[name] = (filename.Groups[1].Value, content);
 				else
