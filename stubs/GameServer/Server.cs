@@ -14,7 +14,11 @@ namespace GameServer
 	// Plain HTTP server on 127.0.0.1. Everything is kept as JSON files in the data folder:
 	// users.json (accounts by id: password, token, profile, role, favorites), levels.json (published levels by id),
 	// campaign.json (array of campaign levels, read only), config.json ({api, message}, optional),
-	// files/<levelId>/<name> (uploaded files, served back under /files/).
+	// files/<folder>/<name> (uploaded files, served back under /files/).
+	// A level is the JSON object the client reads (GoogleCloudInterface.ToLevel): _id, name, description, status, difficulty,
+	// campaign ("S01E01"), mode, createdAt (needed), updatedAt, likes, runs, version, zoom, color {r,g,b,a}, startPosition {x,y},
+	// thumb_url, pages [{backgroundUrl, backscreenUrl, dataUrl, backscreenType, backscreenColor, block, position {x,y}}];
+	// a URL "files/..." is answered as this server's address + "files/...", any other URL or path is passed as it is.
 	// Requests: GET parameters in the query, POST parameters as multipart form fields; "token" names the account.
 	public class Server
 	{
@@ -376,7 +380,7 @@ namespace GameServer
 		static void Absolute(JsonNode n, string key, string baseUrl)
 		{
 			string url = Str(n, key);
-			if (!string.IsNullOrEmpty(url) && !url.Contains("://"))
+			if (url != null && url.StartsWith("files/"))
 				n[key] = baseUrl + url;
 		}
 
