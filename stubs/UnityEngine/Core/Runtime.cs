@@ -75,6 +75,9 @@ namespace UnityEngine
 		}
 
 		internal static void Register(GameObject g) => objects.Add(g);
+		/// <summary>Every live object, prefabs included (the host fills their blank references).</summary>
+		public static IEnumerable<GameObject> AllObjects() => objects.Where(g => !g.destroyed).ToList();
+		internal static IEnumerable<Component> AllComponents(GameObject g) => g.Components;
 		internal static IEnumerable<GameObject> SceneObjects() => objects.Where(g => !g.destroyed && !IsAsset(g)).ToList();
 		internal static IEnumerable<Component> SceneComponents() => SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.Components).Where(c => !c.destroyed).ToList();
 		static bool IsAsset(GameObject g) { for (Transform t = g.transform; t != null; t = t.parent) if (t.gameObject.isAsset) return true; return false; }
