@@ -170,3 +170,11 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 }
+
+namespace UnityEngine
+{
+	public static class StackTraceUtility
+	{
+		public static string ExtractStackTrace() => System.Environment.StackTrace;
+	}
+}
