@@ -45,6 +45,12 @@ namespace UnityEngine
 
 		async Task Http(string url, WWWForm form)
 		{
+			// this machine has no network: only its own servers (the game-server stand-in) can be reached
+			if (!new Uri(url).IsLoopback)
+			{
+				Runtime.Print("WEB (not reached, no network): " + url);
+				throw new HttpRequestException("Cannot resolve destination host");
+			}
 			using (var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url))
 			{
 				if (form != null)
