@@ -37,7 +37,7 @@ namespace Firebase.RemoteConfig
 	public static class FirebaseRemoteConfig
 	{
 		static readonly Dictionary<string, string> defaults = new Dictionary<string, string>();
-		static readonly Dictionary<string, string> active = new Dictionary<string, string>();
+		static Dictionary<string, string> active = new Dictionary<string, string>();
 		static Dictionary<string, string> fetched;
 
 		public static ConfigInfo Info { get; } = new ConfigInfo();
@@ -49,6 +49,7 @@ namespace Firebase.RemoteConfig
 
 		public static void SetDefaults(IDictionary<string, object> values)
 		{
+			defaults.Clear();
 			foreach (KeyValuePair<string, object> kv in values)
 				defaults[kv.Key] = kv.Value is bool b ? (b ? "true" : "false") : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
 		}
@@ -79,8 +80,7 @@ namespace Firebase.RemoteConfig
 		{
 			if (fetched == null)
 				return false;
-			foreach (KeyValuePair<string, string> kv in fetched)
-				active[kv.Key] = kv.Value;
+			active = fetched;
 			fetched = null;
 			return true;
 		}
