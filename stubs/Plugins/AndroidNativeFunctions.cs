@@ -21,7 +21,7 @@ public static class AndroidNativeFunctions
 	}
 
 	// Host hook for `alert positive|negative|neutral`: the user taps that button of the open alert.
-	public static void AnswerAlert(string button)
+	public static void Answer(string button)
 	{
 		Delegate action = pending;
 		pending = null;

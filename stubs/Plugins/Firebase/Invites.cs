@@ -58,7 +58,7 @@ namespace Firebase.Invites
 		}
 
 		// Host hook for `link URL`: the app is opened by that deep link.
-		public static void ReceiveLink(string url)
+		public static void Open(string url)
 		{
 			Uri link = new Uri(url);
 			string id;
