@@ -17,10 +17,7 @@ namespace UnityEngine
 			string id = text;
 			if (string.IsNullOrEmpty(id) && style != null)
 				id = style.normal.background != null ? style.normal.background.name : style.name;
-			GUIRecorder.Labels.Add("[" + id + "]");
-			if (GUIRecorder.PendingClick == null || GUIRecorder.PendingClick != id) return false;
-			GUIRecorder.PendingClick = null;
-			return true;
+			return GUIRecorder.Button(id);
 		}
 
 		public static void DrawTexture(Rect position, Texture image) { }

@@ -10,7 +10,27 @@ namespace UnityEngine
 		// Set by the host; the GUI.Button drawn with this text returns true once and clears it.
 		public static string PendingClick;
 
-		// Called by the runtime before each frame's OnGUI pass.
-		public static void BeginFrame() { Labels = new List<string>(); }
+		static string offered;
+
+		// Called by the runtime before each frame's OnGUI pass. A click no button took during one pass is dropped, as a tap on nothing.
+		public static void BeginFrame()
+		{
+			if (PendingClick != null && PendingClick == offered)
+			{
+				Runtime.Print("GUI: no button \"" + PendingClick + "\" to click");
+				PendingClick = null;
+			}
+			offered = PendingClick;
+			Labels = new List<string>();
+		}
+
+		// Records a button drawn with this id; true when it is the one the host clicks.
+		internal static bool Button(string id)
+		{
+			Labels.Add("[" + id + "]");
+			if (PendingClick == null || PendingClick != id) return false;
+			PendingClick = offered = null;
+			return true;
+		}
 	}
 }
