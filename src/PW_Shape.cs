@@ -110,9 +110,19 @@ public class PW_Shape
 
 	#region Contour
 
-	private bool IsMine(PW_LevelProcessing proc, int x, int y)
+	private bool IsPixel(PW_LevelProcessing proc, int x, int y)
 	{
 		return x >= 0 && y >= 0 && x < proc.width && y < proc.height && proc.background[x, y].shape == this;
+	}
+
+	// Le contour suit les pixels de la forme élargis d'un pixel : le remplissage saute des trous
+	// de 2 pixels, ainsi la forme reste d'un seul tenant
+	private bool IsMine(PW_LevelProcessing proc, int x, int y)
+	{
+		for (int i = x - 1; i <= x + 1; i++)
+			for (int j = y - 1; j <= y + 1; j++)
+				if (IsPixel(proc, i, j)) return true;
+		return false;
 	}
 
 	private static int Direction(int dx, int dy)
@@ -174,13 +184,13 @@ public class PW_Shape
 			minX = Mathf.Min(minX, p.x); maxX = Mathf.Max(maxX, p.x);
 			minY = Mathf.Min(minY, p.y); maxY = Mathf.Max(maxY, p.y);
 		}
-		int x0 = Mathf.Max(0, (int)minX - 5), x1 = Mathf.Min(proc.width - 1, (int)maxX + 5);
-		int y0 = Mathf.Max(0, (int)minY - 5), y1 = Mathf.Min(proc.height - 1, (int)maxY + 5);
+		int x0 = Mathf.Max(0, (int)minX - 6), x1 = Mathf.Min(proc.width - 1, (int)maxX + 6);
+		int y0 = Mathf.Max(0, (int)minY - 6), y1 = Mathf.Min(proc.height - 1, (int)maxY + 6);
 		for (int x = x0; x <= x1; x++)
 		{
 			for (int y = y0; y <= y1; y++)
 			{
-				if (proc.background[x, y].shape == this)
+				if (IsMine(proc, x, y))
 				{
 					surfacePt = Trace(proc, x, y);
 					return;
@@ -195,7 +205,9 @@ public class PW_Shape
 	public void ConcaveHullWindowed(PW_LevelProcessing proc, Point2D inner)
 	{
 		ConcaveHullWindowed(proc);
-		List<Point2D> hole = Trace(proc, (int)inner.x, (int)inner.y);
+		int sx = (int)inner.x, sy = (int)inner.y;
+		while (IsMine(proc, sx - 1, sy)) sx--;
+		List<Point2D> hole = Trace(proc, sx, sy);
 
 		int k = 0;
 		float best = float.MaxValue;
