@@ -39,7 +39,7 @@ public class Scene
 		return g;
 	}
 
-	public T Get<T>() where T : Component => scripts.GetComponent<T>() ?? (T)states.GetValueOrDefault(typeof(T)) ?? Object.FindObjectOfType<T>();
+	public T Get<T>() where T : Component => scripts.GetComponent<T>() ?? (states.GetValueOrDefault(typeof(T)) as T) ?? Object.FindObjectOfType<T>();
 
 	public static Scene Build(string serverUrl)
 	{
