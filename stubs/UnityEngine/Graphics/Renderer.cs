@@ -17,12 +17,12 @@ namespace UnityEngine
 			set { shared = (Material[])value.Clone(); instanced = false; }
 		}
 
-		// Reading material gives this renderer its own copy of the shared one, as the engine does
+		// Reading material gives this renderer its own copy of the shared one (a blank one if it has none)
 		public Material material
 		{
 			get
 			{
-				if (shared.Length == 0) shared = new[] { new Material((Shader)null) };
+				if (shared.Length == 0 || shared[0] == null) shared = new[] { new Material((Shader)null) };
 				Own();
 				return shared[0];
 			}
