@@ -7,7 +7,10 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		Color32[] pixels;
+		Texture2D owner;		// the texture whose pixel array this is: a copy made by Instantiate copies it before writing
 		public TextureFormat format { get; private set; }
+
+		Texture2D() { }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain)
@@ -16,6 +19,13 @@ namespace UnityEngine
 			this.height = height;
 			this.format = format;
 			pixels = new Color32[width * height];
+			owner = this;
+		}
+
+		Color32[] Writable()
+		{
+			if (!ReferenceEquals(owner, this)) { pixels = (Color32[])pixels.Clone(); owner = this; }
+			return pixels;
 		}
 
 		public bool LoadImage(byte[] data)
@@ -27,6 +37,7 @@ namespace UnityEngine
 			width = img.Width;
 			height = img.Height;
 			pixels = new Color32[width * height];
+			owner = this;
 			for (int y = 0; y < height; y++)
 				for (int x = 0; x < width; x++)
 				{
@@ -77,15 +88,15 @@ namespace UnityEngine
 		}
 
 		public Color GetPixel(int x, int y) => pixels[Index(x, y)];
-		public void SetPixel(int x, int y, Color color) => pixels[Index(x, y)] = color;
+		public void SetPixel(int x, int y, Color color) => Writable()[Index(x, y)] = color;
 		public Color[] GetPixels() => GetPixels(0);
 		public Color[] GetPixels(int miplevel) => Array.ConvertAll(pixels, c => (Color)c);
 		public Color32[] GetPixels32() => GetPixels32(0);
 		public Color32[] GetPixels32(int miplevel) => (Color32[])pixels.Clone();
 		public void SetPixels(Color[] colors) => SetPixels(colors, 0);
-		public void SetPixels(Color[] colors, int miplevel) { for (int i = 0; i < pixels.Length && i < colors.Length; i++) pixels[i] = colors[i]; }
+		public void SetPixels(Color[] colors, int miplevel) { Color32[] p = Writable(); for (int i = 0; i < p.Length && i < colors.Length; i++) p[i] = colors[i]; }
 		public void SetPixels32(Color32[] colors) => SetPixels32(colors, 0);
-		public void SetPixels32(Color32[] colors, int miplevel) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
+		public void SetPixels32(Color32[] colors, int miplevel) => Array.Copy(colors, Writable(), Math.Min(colors.Length, pixels.Length));
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
@@ -95,6 +106,7 @@ namespace UnityEngine
 			this.width = width;
 			this.height = height;
 			pixels = new Color32[width * height];
+			owner = this;
 			return true;
 		}
 		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
