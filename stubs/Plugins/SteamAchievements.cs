@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class SteamAchievements
 {
-	public static readonly List<string> unlocked = new List<string>();
+	public static List<string> unlocked = new List<string>();
 	public static int stored;
 
 	public static bool SetAchievement(string name)

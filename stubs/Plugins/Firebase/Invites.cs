@@ -36,7 +36,7 @@ namespace Firebase.Invites
 	public static class FirebaseInvites
 	{
 		// Deep link of each sent invitation -> its id.
-		static readonly Dictionary<string, string> sent = new Dictionary<string, string>();
+		static Dictionary<string, string> sent = new Dictionary<string, string>();
 
 		public static event EventHandler<InviteReceivedEventArgs> InviteReceived;
 		public static event EventHandler<EventArgs> InviteNotReceived;

@@ -34,7 +34,7 @@ namespace Firebase.Messaging
 	{
 		// This install's registration token.
 		static readonly string token = Guid.NewGuid().ToString("N");
-		static readonly List<EventHandler<TokenReceivedEventArgs>> tokenHandlers = new List<EventHandler<TokenReceivedEventArgs>>();
+		static List<EventHandler<TokenReceivedEventArgs>> tokenHandlers = new List<EventHandler<TokenReceivedEventArgs>>();
 		static int tokenGiven;
 
 		public static event EventHandler<TokenReceivedEventArgs> TokenReceived

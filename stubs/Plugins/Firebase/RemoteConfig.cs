@@ -36,7 +36,7 @@ namespace Firebase.RemoteConfig
 
 	public static class FirebaseRemoteConfig
 	{
-		static readonly Dictionary<string, string> defaults = new Dictionary<string, string>();
+		static Dictionary<string, string> defaults = new Dictionary<string, string>();
 		static Dictionary<string, string> active = new Dictionary<string, string>();
 		static Dictionary<string, string> fetched;
 

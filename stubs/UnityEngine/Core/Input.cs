@@ -18,8 +18,8 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly HashSet<string> held = new HashSet<string>(), heldBefore = new HashSet<string>();
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		static HashSet<string> held = new HashSet<string>(), heldBefore = new HashSet<string>();
+		static Dictionary<string, float> axes = new Dictionary<string, float>();
 		static Touch? touch;
 		static bool touchChanged;
 

@@ -57,12 +57,12 @@ namespace UnityEngine
 		public const float FixedStep = 0.02f;
 		internal static float time, deltaTime = 1f / 30f, fixedAccumulator;
 		internal static int frameCount;
-		static readonly List<GameObject> objects = new List<GameObject>();
-		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly HashSet<Component> awoken = new HashSet<Component>();
-		static readonly HashSet<Component> started = new HashSet<Component>();
-		static readonly List<KeyValuePair<Object, float>> toDestroy = new List<KeyValuePair<Object, float>>();
-		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+		static List<GameObject> objects = new List<GameObject>();
+		static List<Coroutine> coroutines = new List<Coroutine>();
+		static HashSet<Component> awoken = new HashSet<Component>();
+		static HashSet<Component> started = new HashSet<Component>();
+		static List<KeyValuePair<Object, float>> toDestroy = new List<KeyValuePair<Object, float>>();
+		static Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		public static void Print(string line) { lock (Log) { Log.WriteLine(line); Log.Flush(); } }
 

@@ -11,7 +11,7 @@ namespace UnityEngine
 	// its body runs (a frame, a delivered event), then runs the continuations queued meanwhile, on this thread.
 	public sealed class MainThreadTasks : TaskScheduler
 	{
-		static readonly MainThreadTasks scheduler = new MainThreadTasks();
+		static MainThreadTasks scheduler = new MainThreadTasks();
 		readonly ConcurrentQueue<Task> queue = new ConcurrentQueue<Task>();
 		int thread = -1;
 

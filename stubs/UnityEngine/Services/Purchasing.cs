@@ -30,7 +30,7 @@ namespace UnityEngine.Purchasing
 
 	public class StandardPurchasingModule : IPurchasingModule
 	{
-		static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
+		static StandardPurchasingModule instance = new StandardPurchasingModule();
 
 		public static StandardPurchasingModule Instance() { return instance; }
 	}
