@@ -16,8 +16,8 @@ public class Scene
 
 	static readonly Type[] services =
 	{
-		typeof(global::Game), typeof(GameFlowService), typeof(PlayerInterface), typeof(IAPInterface), typeof(FirebaseInterface),
-		typeof(AuthenticateInterface), typeof(PushInterface), typeof(AudioInterface), typeof(UnityInterface), typeof(NativeInterface),
+		typeof(NativeInterface), typeof(global::Game), typeof(GameFlowService), typeof(PlayerInterface), typeof(IAPInterface), typeof(FirebaseInterface),
+		typeof(AuthenticateInterface), typeof(PushInterface), typeof(AudioInterface), typeof(UnityInterface),
 		typeof(DownloadService), typeof(GoogleAnalytics), typeof(GoogleCloudInterface), typeof(UnityAdsInterface), typeof(YoutubeInterface),
 		typeof(ScoreInterface), typeof(KeysInterface), typeof(AdvertisementManager), typeof(LineInterface), typeof(InputInterface),
 	};

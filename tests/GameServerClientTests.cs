@@ -12,56 +12,19 @@ using Xunit;
 // The game's server client against the server stand-in on 127.0.0.1: accounts, publish, vote, catalogue, files.
 public class GameServerClientTests : IDisposable
 {
-	readonly string root, serverData, gameData;
-	readonly System.Diagnostics.Process server;
-	readonly string url;
+	readonly GameSession game = new GameSession();
+	string serverData => game.ServerData;
 
-	public GameServerClientTests()
-	{
-		root = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(root, "src", "Assembly-CSharp.csproj"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
-		string temp = Path.Combine(Path.GetTempPath(), "gsc-" + Guid.NewGuid().ToString("N"));
-		serverData = Path.Combine(temp, "server");
-		gameData = Path.Combine(temp, "game");
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		url = "http://127.0.0.1:" + port;
-		string dll = Directory.GetFiles(Path.Combine(root, "stubs", "GameServer", "bin"), "GameServer.dll", SearchOption.AllDirectories)
-			.OrderByDescending(File.GetLastWriteTime).First();
-		server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet") { ArgumentList = { dll, "--data", serverData, "--port", port.ToString() }, RedirectStandardOutput = true });
-		for (int i = 0; i < 100 && !Answers(); i++) Thread.Sleep(100);
-	}
+	public void Dispose() => game.Dispose();
 
-	bool Answers()
-	{
-		try { using (var c = new System.Net.Http.HttpClient()) return c.GetAsync(url + "/config").Result.IsSuccessStatusCode; }
-		catch (Exception) { return false; }
-	}
-
-	public void Dispose()
-	{
-		server.Kill();
-		server.WaitForExit();
-	}
-
-	static void Pump(Func<bool> until)
-	{
-		for (int i = 0; i < 3000 && !until(); i++)
-		{
-			global::Program.Frames(1);
-			if (Runtime.PendingRequests > 0) Thread.Sleep(2);
-		}
-		Assert.True(until());
-	}
+	void Pump(Func<bool> until) => game.Until(until);
 
 	JsonObject Users() => JsonNode.Parse(File.ReadAllText(Path.Combine(serverData, "users.json"))).AsObject();
 
 	string Difficulty(string id) => JsonNode.Parse(File.ReadAllText(Path.Combine(serverData, "levels.json")))[id]?["difficulty"]?.ToString();
 
 	// Logs the device's account in through AuthenticateInterface, as the game does when the token is missing.
-	static void Login()
+	void Login()
 	{
 		GoogleCloudInterface.accessToken = string.Empty;
 		AuthenticateInterface.status = AuthenticateInterface.STATUS.READY;
@@ -71,14 +34,7 @@ public class GameServerClientTests : IDisposable
 	[Fact]
 	public void PublishedLevelIsRatedThenListedWithItsFiles()
 	{
-		Runtime.Reset();
-		Runtime.DataPath = gameData;
-		Runtime.StreamingAssetsPath = Path.Combine(root, "src", "StreamingAssets");
-		Runtime.ResourcesPath = Path.Combine(root, "src", "Resources");
-		Directory.CreateDirectory(gameData);
-		Scene.Build(url);
-		Runtime.LoadScene();
-		global::Program.Frames(1);
+		global::Program.Start(game.Data, game.Url, null);
 
 		// Login creates the account, then a new login reuses it.
 		Game.instance.gameData.user.ID = "device-author";

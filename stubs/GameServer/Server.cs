@@ -85,7 +85,9 @@ namespace GameServer
 
 		void Write(string name, JsonNode node)
 		{
-			File.WriteAllText(Path.Combine(dir, name), node.ToJsonString(new System.Text.Json.JsonSerializerOptions { WriteIndented = true }));
+			// written whole, then put in place, so a reader never sees half a file
+			File.WriteAllText(Path.Combine(dir, name + ".tmp"), node.ToJsonString(new System.Text.Json.JsonSerializerOptions { WriteIndented = true }));
+			File.Move(Path.Combine(dir, name + ".tmp"), Path.Combine(dir, name), true);
 		}
 
 		static string Now() { return DateTime.UtcNow.ToString("o"); }
