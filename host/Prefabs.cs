@@ -130,6 +130,8 @@ public static class Prefabs
 		p.playerPower = type > PLAYER_TYPE.STICKMAN && type < PLAYER_TYPE.COUNT ? (POWER_TYPE)(type - 1) : POWER_TYPE.NONE;
 		p.title = p.playerPower == POWER_TYPE.NONE ? string.Empty : p.playerPower.ToString();
 		p.icon = Blank.Sprite("icon_" + type);
+		// NOEL shows only in its season (PlayerInterface turns it into STICKMAN then).
+		p.scope = type == PLAYER_TYPE.NOEL ? PLAYER_SCOPE.PERIOD_CHRISTMAS : PLAYER_SCOPE.ALL;
 		GameObject model = C(g, "model", typeof(Animation));
 		C(model, "mesh", typeof(SkinnedMeshRenderer));
 		p.model = model.transform;
