@@ -73,6 +73,7 @@ public class Scene
 
 		Prefabs.Build(s);
 		Placeholders.Fill();
+		Prefabs.AfterFill();
 		return s;
 	}
 }

@@ -78,19 +78,29 @@ namespace UnityEngine
 				f.SetValue(to, Remap(f.GetValue(from), map));
 		}
 
-		static object Remap(object v, Dictionary<Object, Object> map)
+		static object Remap(object v, Dictionary<Object, Object> map, int depth = 0)
 		{
 			if (v is Object o) return map.TryGetValue(o, out Object n) ? n : o;
+			// plain [Serializable] objects are stored by value, as the engine serializes them
+			Type vt = v?.GetType();
+			if (vt != null && vt.IsClass && vt.IsSerializable && !(v is string) && !(v is Array) && !vt.IsGenericType && vt.Assembly != typeof(object).Assembly && depth < 10)
+			{
+				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(vt);
+				for (Type t = vt; t != null && t != typeof(object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						f.SetValue(copy, f.IsNotSerialized ? f.GetValue(v) : Remap(f.GetValue(v), map, depth + 1));
+				return copy;
+			}
 			if (v is Array a && !a.GetType().GetElementType().IsPrimitive)
 			{
 				Array copy = (Array)a.Clone();
-				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map), i);
+				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map, depth + 1), i);
 				return copy;
 			}
 			if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList copy = (IList)Activator.CreateInstance(v.GetType());
-				foreach (object x in l) copy.Add(Remap(x, map));
+				foreach (object x in l) copy.Add(Remap(x, map, depth + 1));
 				return copy;
 			}
 			return v;

@@ -302,6 +302,7 @@ namespace UnityEngine
 		/// <summary>Runs one frame of dt seconds of game time.</summary>
 		public static void Frame(float dt)
 		{
+			DestroyDue();
 			deltaTime = dt;
 			time += dt;
 			frameCount++;
@@ -326,6 +327,12 @@ namespace UnityEngine
 			rec?.GetMethod("BeginFrame")?.Invoke(null, null);
 			ForEach("OnGUI");
 			RunCoroutines(true, false);
+			DestroyDue();
+		}
+
+		// objects destroyed during a frame (or between two, by the host) are gone before the next one starts
+		static void DestroyDue()
+		{
 			foreach (var kv in toDestroy.ToArray())
 				if (kv.Value <= time) { toDestroy.Remove(kv); DestroyNow(kv.Key); }
 		}
