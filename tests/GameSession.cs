@@ -63,6 +63,29 @@ public sealed class GameSession : IDisposable
 
 	public StateProcess State => Process.stateProcess;
 
+	/// <summary>A drawing on paper: white (or off-white) sheet, a thick black ground line, a red, a green and a blue blob.</summary>
+	public string Drawing(string name, bool jpeg = false, float paper = 1f)
+	{
+		Texture2D t = new Texture2D(640, 480);
+		Color[] px = new Color[640 * 480];
+		for (int i = 0; i < px.Length; i++)
+		{
+			int x = i % 640, y = i / 640;
+			px[i] = new Color(paper, paper, paper * 0.97f);
+			if (y >= 60 && y < 90 && x >= 40 && x < 600) px[i] = Color.black;
+			if (Blob(x, y, 160, 160)) px[i] = new Color(0.9f, 0.1f, 0.1f);
+			if (Blob(x, y, 320, 200)) px[i] = new Color(0.1f, 0.7f, 0.2f);
+			if (Blob(x, y, 480, 160)) px[i] = new Color(0.1f, 0.2f, 0.9f);
+		}
+		t.SetPixels(px);
+		t.Apply();
+		string path = Path.Combine(Path.GetDirectoryName(Data), name + (jpeg ? ".jpg" : ".png"));
+		File.WriteAllBytes(path, jpeg ? t.EncodeToJPG() : t.EncodeToPNG());
+		return path;
+	}
+
+	static bool Blob(int x, int y, int cx, int cy) => (x - cx) * (x - cx) + (y - cy) * (y - cy) < 35 * 35;
+
 	public void Dispose()
 	{
 		Console.SetOut(console);
