@@ -33,6 +33,7 @@ public static class Prefabs
 		youtube.dialogChoosePlayer = s.Get<PlayerInterface>().choosePlayerDialog;
 
 		States(s);
+		HelpVideo(s);
 	}
 
 	/// <summary>Clears the references that must stay empty, after the placeholders were given (Scene.Build calls it after Placeholders.Fill).</summary>
@@ -305,6 +306,22 @@ public static class Prefabs
 		// One slide per tip of StateBuildSlides (pages 0..8).
 		State<StateBuildSlides>(s).Slides = new GameObject[9];
 		State<StatePlayLevel>(s).startPointPrefab = Scene.Prefab("StartPoint");
+	}
+
+	// ---- job 12: the help video dialog; its lock is the help (SOS) button's lock in the level detail, so it is
+	// active only while that state is shown (elsewhere, as for the build tutorial, the video plays) ----
+	static void HelpVideo(Scene s)
+	{
+		YoutubeInterface youtube = s.Get<YoutubeInterface>();
+		GameObject dialog = youtube.dialogVideoYoutube = Off(C(youtube.gameObject, "dialogVideoYoutube"));
+		youtube.Text_title = Txt(dialog, "Text_title");
+		youtube.Text_help = Txt(dialog, "Text_help");
+		youtube.Text_no = Txt(Wire(C(dialog, "Button_no", typeof(Image)), youtube, "Stop"), "Text_no");
+		youtube.Button_playYoutube = Wire(C(dialog, "Button_playYoutube", typeof(Image)), youtube, "Play", "");
+		youtube.Button_unlockYoutube = Wire(C(dialog, "Button_unlockYoutube", typeof(Image)), youtube, "OnClick_Unlock");
+		StateDetailLevel detail = State<StateDetailLevel>(s);
+		detail.gameObject_sosButton = Wire(C(detail.gameObject, "sosButton", typeof(Image)), detail, "OnClickHelp");
+		youtube.lockedIcon = detail.gameObject_sosLock = C(detail.gameObject_sosButton, "sosLock");
 	}
 
 	// A closed drawer (pas < 0) that slides to dest when opened.
