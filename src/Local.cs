@@ -64,7 +64,7 @@ public class Local
 
             // An entry whose line starts with a double quote spans several lines: the quote is
             // dropped and following lines are joined with newlines up to and including the first
-            // line that contains a quote, and that quote stays in the value.
+            // line that contains a quote, which closes the value.
             if (s[0] == '"')
             {
                 s = s.Substring(1);
@@ -82,6 +82,8 @@ public class Local
                     if (sNext.Contains("\""))
                         break;
                 }
+
+                s = s.TrimEnd('"');
             }
 
             // Only the first '=' splits, so values may contain '='; for example "a=b=c" stores key
