@@ -34,6 +34,7 @@ public static class Prefabs
 
 		States(s);
 		HelpVideo(s);
+		PushBanner(s);
 	}
 
 	/// <summary>Clears the references that must stay empty, after the placeholders were given (Scene.Build calls it after Placeholders.Fill).</summary>
@@ -322,6 +323,19 @@ public static class Prefabs
 		StateDetailLevel detail = State<StateDetailLevel>(s);
 		detail.gameObject_sosButton = Wire(C(detail.gameObject, "sosButton", typeof(Image)), detail, "OnClickHelp");
 		youtube.lockedIcon = detail.gameObject_sosLock = C(detail.gameObject_sosButton, "sosLock");
+	}
+
+	// ---- job 12: the notification banner, hidden above the top edge (0), slides down to show its texts ----
+	static void PushBanner(Scene s)
+	{
+		PushInterface push = s.Get<PushInterface>();
+		push.dialogPosition = Rect(push.gameObject, "dialogPosition");
+		push.dialogPosition.anchoredPosition = new Vector2(0, push.closeSwitch);
+		push.openSwitch = -100f;
+		Wire(C(push.dialogPosition.gameObject, "Button_close", typeof(Image)), push, "OnClickClosePush");
+		push.dialogTitle = Txt(push.dialogPosition.gameObject, "dialogTitle");
+		push.dialogTextWithTitle = Txt(push.dialogPosition.gameObject, "dialogTextWithTitle");
+		push.dialogText = Txt(push.dialogPosition.gameObject, "dialogText");
 	}
 
 	// A closed drawer (pas < 0) that slides to dest when opened.
