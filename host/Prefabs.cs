@@ -305,6 +305,33 @@ public static class Prefabs
 		// One slide per tip of StateBuildSlides (pages 0..8).
 		State<StateBuildSlides>(s).Slides = new GameObject[9];
 		State<StatePlayLevel>(s).startPointPrefab = Scene.Prefab("StartPoint");
+		Draw(State<StateDraw>(s));
+	}
+
+	// ---- drawing (job 4) ----
+
+	/// <summary>StateDraw in screen pixels: the sheet (420x420, centred at 400,265) in a frame so the code can reset its local position,
+	/// the tool bar along the bottom (excluded from drawing), the size dialog with its slider (1..20) wired to OnSliderChangeStrokeSize.</summary>
+	static void Draw(StateDraw draw)
+	{
+		GameObject frame = C(draw.gameObject, "SheetFrame");
+		frame.transform.localPosition = new Vector3(400, 265, 0);
+		draw.sheet = C(frame, "sheet");
+		((RectTransform)draw.sheet.transform).sizeDelta = new Vector2(420, 420);
+		draw.rawImage_sheet = C(draw.sheet, "rawImage_sheet", typeof(RawImage)).GetComponent<RawImage>();
+		((RectTransform)draw.rawImage_sheet.transform).sizeDelta = new Vector2(420, 420);
+		RectTransform bar = Rect(draw.gameObject, "ToolBar");
+		bar.localPosition = new Vector3(400, 25, 0);
+		bar.sizeDelta = new Vector2(800, 50);
+		draw.gameObjects_exclude = new[] { bar };
+		draw.sliderDialog = Off(C(draw.gameObject, "sliderDialog"));
+		draw.sliderDialog.transform.localPosition = new Vector3(400, 120, 0);
+		((RectTransform)draw.sliderDialog.transform).sizeDelta = new Vector2(400, 80);
+		draw.sizeSlider = C(draw.sliderDialog, "sizeSlider", typeof(Slider)).GetComponent<Slider>();
+		draw.sizeSlider.maxValue = 20;
+		draw.sizeSlider.minValue = 1;
+		draw.sizeSlider.onValueChanged.AddListener(v => draw.OnSliderChangeStrokeSize((int)v));
+		draw.textSlider = Txt(draw.sliderDialog, "textSlider");
 	}
 
 	// A closed drawer (pas < 0) that slides to dest when opened.
