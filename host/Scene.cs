@@ -53,6 +53,9 @@ public class Scene
 		s.cameraGUI = new GameObject("Camera GUI");
 		s.cameraGUI.AddComponent<Camera>().orthographic = true;
 		s.cameraGUI.GetComponent<Camera>().depth = 1;
+		// The canvas draws in screen pixels: the GUI camera sees them one world unit per pixel.
+		s.cameraGUI.GetComponent<Camera>().orthographicSize = Screen.height / 2f;
+		s.cameraGUI.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, -10);
 
 		s.scripts = new GameObject("~Scripts");
 		foreach (Type t in services) s.scripts.AddComponent(t);

@@ -53,7 +53,7 @@ public class StateDraw : StateProcess
     public GameObject sheet;
     Rect sheetRect;
 
-    int size;
+    int size = 5;
     public Slider sizeSlider;
     public Text textSlider;
     public GameObject sliderDialog;
