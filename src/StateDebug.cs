@@ -148,7 +148,7 @@ public class StateDebug : StateProcess
                 }
                 if (GUI.Button(Game.MyRect(0.0f, 80.0f, 200.0f, 40.0f), "Compute CLOUD"))
                 {
-                    string[] filePaths = Directory.GetFiles(Game.instance.path + "CLOUD/", "*_0.png");
+                    string[] filePaths = Directory.Exists(Game.instance.path + "CLOUD/") ? Directory.GetFiles(Game.instance.path + "CLOUD/", "*_0.png") : null;
                     Compute(filePaths);
                 }
                 if (GUI.Button(Game.MyRect(0.0f, 130.0f, 200.0f, 40.0f), "Compute CAMPAIGN "))

@@ -24,11 +24,11 @@ namespace UnityEngine
 			Labels = new List<string>();
 		}
 
-		// Records a button drawn with this id; true when it is the one the host clicks.
+		// Records a button drawn with this id; true when it is the one the host clicks (by the text as seen: outer spaces do not show).
 		internal static bool Button(string id)
 		{
 			Labels.Add("[" + id + "]");
-			if (PendingClick == null || PendingClick != id) return false;
+			if (PendingClick == null || PendingClick != id.Trim()) return false;
 			PendingClick = offered = null;
 			return true;
 		}
