@@ -72,7 +72,7 @@ public class Prices
 			case FLOW.DRAW: price = DRAW_PRICE; break;
 			case FLOW.COLOR: price = COLOR_PRICE; break;
 			case FLOW.VIBRATE: price = VIBRATE_PRICE; break;
-			case FLOW.PUBLISH: price = FirebaseInterface.publish_price; break;
+			case FLOW.PUBLISH: return FirebaseInterface.publish_price;
 
 			case FLOW.TRANSLATE: price = TRANSLATE_PRICE; break;
 			case FLOW.ROTATE: price = ROTATE_PRICE; break;
