@@ -63,13 +63,13 @@ public class StateBuildPublish : StateProcess
                 {
                     tips_needFinished.SetActive(true);
                     button_publish.GetComponent<Image>().color = Game.instance.PW_Red;
-                    button_publish.GetComponentInChildren<Text>().color = Game.instance.PW_Red;
+                    button_publish.GetComponentInChildren<Text>(true).color = Game.instance.PW_Red;
                 }
                 else
                 {
                     tips_needFinished.SetActive(false);
                     button_publish.GetComponent<Image>().color = Game.instance.PW_Green;
-                    button_publish.GetComponentInChildren<Text>().color = Game.instance.PW_Green;
+                    button_publish.GetComponentInChildren<Text>(true).color = Game.instance.PW_Green;
                 }
                 button_publish.SetActive(AuthenticateInterface.status == AuthenticateInterface.STATUS.AUTHENTICATED && level.GetNumberOfShape(PW_Shape.SHAPE_TYPE.ALL) > 0);
                 text_tip.text = Local.Get("PUBLISH YOUR WORLD?");

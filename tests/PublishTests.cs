@@ -29,7 +29,7 @@ public class PublishTests
 		g.Run("press Button_Edit " + (Data.instance.LoadListLevels(LIST_LEVEL_TYPE.LOCAL).FindLevelIndex(level._id) + 1) + "\nidle\nclick OnClickPublish");
 		Assert.IsType<StateBuildPublish>(g.State);
 		Assert.Contains("STATE: StatePlayLevel", g.Run("click OnClickPublish"));
-		g.Until(() => g.State is StateBuildPublish);
+		g.Until(() => g.State is StateBuildPublish p && p.button_publish.activeSelf);
 		Assert.True(level.runs > 0);
 		g.Run("click OnClickPublish\nclick OnClickPublishYES");
 		Assert.True(GameFlowService.instance.unlock_dialog.activeSelf);
