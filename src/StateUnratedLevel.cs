@@ -254,6 +254,7 @@ public class StateUnratedLevel : StateProcess
 		gameObject_dialogRejectValidation.SetActive(false);
 		gameObject_dialogSelectDifficulty.SetActive(false);
 		gameObject_dialogSelectRejectReason.SetActive(false);
+		SetVote(PW_Level.DIFFICULTY.REJECTED);
 	}
 	public void OnRejectLevelResult(PWEvent evt)
 	{
