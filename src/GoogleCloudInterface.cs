@@ -190,10 +190,10 @@ public class GoogleCloudInterface : MonoBehaviour
 
     public IEnumerator GetListLevelsTop(LIST_LEVEL_TYPE levelType, BEST_OF_DELAY delay, bool force)
     {
-        return GetListLevels("levels?type=" + levelType + "&page=0&delay=" + delay, levelType, false);
+        return GetListLevels("levels?type=" + levelType + "&page=0&delay=" + delay, levelType, true);
     }
 
-    // replace: the answer is the whole list (favorites), so levels no longer in it are dropped (their files stay).
+    // replace: the answer is the whole list (favorites, a top within its delay), so levels no longer in it are dropped (their files stay).
     private IEnumerator GetListLevels(string request, LIST_LEVEL_TYPE levelType, bool replace)
     {
         WWW www = Call(request, null);

@@ -25,7 +25,6 @@ public class RateTests
 				if (p.step == PW_LevelProcessing.STEP.PARSE_COLOR_DONE) p.step = PW_LevelProcessing.STEP.COMPUTE_MESHES;
 				return p.step == PW_LevelProcessing.STEP.DONE;
 			}, 20000);
-			level.startPosition = new Vector2Serializer(0, 40);
 			level.GenerateThumb(true);
 			Data.instance.AddNewLevel(level, LIST_LEVEL_TYPE.LOCAL);
 			level.SaveAll();
