@@ -33,6 +33,7 @@ public static class Prefabs
 		youtube.dialogChoosePlayer = s.Get<PlayerInterface>().choosePlayerDialog;
 
 		States(s);
+		Store(s);
 	}
 
 	/// <summary>Clears the references that must stay empty, after the placeholders were given (Scene.Build calls it after Placeholders.Fill).</summary>
@@ -232,6 +233,45 @@ public static class Prefabs
 		a.playerControlMario = firstPlayer.GetComponent<PlayerControlMario>();
 		keepNull.Add((a, nameof(a.gameObject_model3D)));
 		return g;
+	}
+
+	// ---- store (job 10) ----
+
+	/// <summary>The purchase page (inactive): one offer per product, each with its title, price and a button buying its product
+	/// (GameFlowService.OnClick_Purchase with the offer's IapProductDescriptor); the video offer, restore button and promo icon.
+	/// The promo dialog: its texts, the discount price on its buy button, the no button closing it.</summary>
+	static void Store(Scene s)
+	{
+		IAPInterface iap = s.Get<IAPInterface>();
+		GameFlowService flow = s.Get<GameFlowService>();
+		GameObject page = iap.gameObject_PurchaseDialog = Off(C(s.canvas, "PurchaseDialog"));
+		iap.gameObject_SilverVersion = Offer(page, flow, "SilverVersion", IapProduct.SILVER_VERSION, out iap.text_TitleSilverVersion, out iap.text_PriceSilverVersion);
+		iap.gameObject_GoldVersion = Offer(page, flow, "GoldVersion", IapProduct.GOLD_VERSION, out iap.text_TitleGoldVersion, out iap.text_PriceGoldVersion);
+		Offer(page, flow, "Diamonds400", IapProduct.DIAMONDS_400, out iap.text_TitleDiamonds_400, out iap.text_PriceDiamonds_400);
+		Offer(page, flow, "Diamonds1000", IapProduct.DIAMONDS_1000, out iap.text_TitleDiamonds_1000, out iap.text_PriceDiamonds_1000);
+		Offer(page, flow, "Diamonds2000", IapProduct.DIAMONDS_2000, out iap.text_TitleDiamonds_2000, out iap.text_PriceDiamonds_2000);
+		iap.gameObject_Video = Offer(page, flow, "Video", IapProduct.VIDEO, out _, out _);
+		iap.gameObject_Restore = Wire(C(page, "Restore", typeof(Image)), iap, "OnClickRestore");
+		iap.gameObject_PromoIcon = C(page, "PromoIcon");
+		iap.text_PromoIcon = Txt(iap.gameObject_PromoIcon, "Text");
+		GameObject promo = iap.gameObject_PromoDialog = C(s.canvas, "PromoDialog");
+		iap.text_PromoDesc = Txt(promo, "Desc");
+		iap.text_PromoDescLimit = Txt(promo, "Limit");
+		iap.text_PromoPrice = Txt(Wire(C(promo, "Buy", typeof(Image)), iap, "OnClick_PromoDialogBuy"), "Price");
+		GameObject no = C(promo, "No", typeof(Image), typeof(Button));
+		no.GetComponent<Button>().onClick.AddListener(() => promo.SetActive(false));
+		iap.text_PromoNo = Txt(no, "Text");
+		iap.gameObject_PromoRestore = C(promo, "PromoRestore");
+	}
+
+	static GameObject Offer(GameObject page, GameFlowService flow, string name, IapProduct product, out Text title, out Text price)
+	{
+		GameObject g = C(page, name, typeof(Image), typeof(IapProductDescriptor));
+		IapProductDescriptor d = g.GetComponent<IapProductDescriptor>();
+		typeof(IapProductDescriptor).GetField("_iapProduct", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(d, product);
+		title = Txt(g, "Title");
+		price = Txt(g, "Price");
+		return Wire(g, flow, "OnClick_Purchase", d);
 	}
 
 	// ---- states ----

@@ -252,10 +252,9 @@ public class StateConfig : StateProcess
                 }
 
                 // Check year of birth
-                if (inputField_Year.text.Length == 4)
+                int year;
+                if (inputField_Year.text.Length == 4 && Int32.TryParse(inputField_Year.text, out year))
                 {
-                    int year = Int32.Parse(inputField_Year.text);
-
                     if (year < DateTime.Now.Year && year > 1900)
                     {
                         Game.instance.gameData.user.year = year;
