@@ -40,6 +40,11 @@ public class StoreTests
 			Assert.Contains("purchase of " + product + " not paid", g.Run("press " + button + "\nidle"));
 			Assert.False(Game.instance.waitView.activeSelf);
 		}
+		// Two days after the promo was first shown, the silver offer buys the silver version again.
+		PlayerPrefs.SetInt("dtx", DateTime.Now.DayOfYear - 2);
+		g.Run("click ShowPurchasePage");
+		Assert.False(iap.gameObject_PromoIcon.activeSelf);
+		Assert.Contains("purchase of full_version not paid", g.Run("press SilverVersion\nidle"));
 		Assert.True(Locked());
 		Assert.Equal(diamonds, GameFlowService.instance.GetDiamonds());
 		Assert.Equal(USER_ROLE.USER_FREE, Game.instance.gameData.user.role);
