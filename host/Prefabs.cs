@@ -238,7 +238,7 @@ public static class Prefabs
 	// ---- store (job 10) ----
 
 	/// <summary>The purchase page (inactive): one offer per product, each with its title, price and a button buying its product
-	/// (GameFlowService.OnClick_Purchase with the offer's IapProductDescriptor); the video offer, restore button and promo icon.
+	/// (GameFlowService.OnClick_Purchase with the offer's IapProductDescriptor); the video offer, restore, close and promo icon.
 	/// The promo dialog: its texts, the discount price on its buy button, the no button closing it.</summary>
 	static void Store(Scene s)
 	{
@@ -252,6 +252,7 @@ public static class Prefabs
 		Offer(page, flow, "Diamonds2000", IapProduct.DIAMONDS_2000, out iap.text_TitleDiamonds_2000, out iap.text_PriceDiamonds_2000);
 		iap.gameObject_Video = Offer(page, flow, "Video", IapProduct.VIDEO, out _, out _);
 		iap.gameObject_Restore = Wire(C(page, "Restore", typeof(Image)), iap, "OnClickRestore");
+		C(page, "Close", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(() => page.SetActive(false));
 		iap.gameObject_PromoIcon = C(page, "PromoIcon");
 		iap.text_PromoIcon = Txt(iap.gameObject_PromoIcon, "Text");
 		GameObject promo = iap.gameObject_PromoDialog = C(s.canvas, "PromoDialog");
