@@ -35,7 +35,9 @@ public class BrowseTests
 		Assert.Equal("Unlock at season 3", GameFlowService.instance.unlockAuto_title.text, true);
 
 		GameFlowService.instance.SetProgress(3, 1);
-		g.Run("click OnClickPlayCatalog\nclick OnClickEasy\nidle");
+		g.Run("click OnClickPlayCatalog\nclick OnClickNormal");
+		Assert.Equal("Unlock at season 4", GameFlowService.instance.unlockAuto_title.text, true);
+		g.Run("click OnClickEasy\nidle");
 		Assert.Equal(new[] { "Random", "Dune", "Hill", null }, new[] { Cell(g, 6), Cell(g, 7), Cell(g, 8), Cell(g, 9) });
 		Texture thumb = ((StateListLevelsCloud)g.State).levelBox[7].GetComponentInChildren<RawImage>().texture;
 		Assert.Equal(levels[1].thumb.width, thumb.width);
@@ -90,5 +92,19 @@ public class BrowseTests
 		Assert.Equal(new[] { "Hill", "Dune" }, new[] { Cell(g, 6), Cell(g, 7) });
 		g.Run("click OnClickSelectBest\nclick OnClickBestOfDelay 1\nidle");
 		Assert.Equal(new[] { "Dune", null }, new[] { Cell(g, 6), Cell(g, 7) });
+	}
+
+	[Fact]
+	public void CataloguePagesShowSixCellsTheRandomOneFirst()
+	{
+		using GameSession g = new GameSession();
+		Published(g, "L1", "L2", "L3", "L4", "L5", "L6", "L7");
+		GameFlowService.instance.SetProgress(3, 1);
+		g.Run("click OnClickPlay\nclick OnClickPlayCatalog\nclick OnClickEasy\nidle");
+		Assert.Equal(new[] { "Random", "L7", "L6", "L5", "L4", "L3" }, Enumerable.Range(6, 6).Select(i => Cell(g, i)));
+		g.Run("click OnClickNext\nidle");
+		Assert.Equal(new[] { "L2", "L1", null }, Enumerable.Range(6, 3).Select(i => Cell(g, i)));
+		g.Run("click OnClickPrevious");
+		Assert.Equal("Random", Cell(g, 6));
 	}
 }
