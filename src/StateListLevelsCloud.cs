@@ -689,7 +689,7 @@ public class StateListLevelsCloud : StateProcess
                 cloudListLevels.Sort(PW_ListLevels.SORT_BY.UPDATE_DATE);
                 break;
             default:
-                cloudListLevels.Sort(PW_ListLevels.SORT_BY.CREATE_DATE);
+                cloudListLevels.Sort(sortBy);
                 break;
         }
     }
