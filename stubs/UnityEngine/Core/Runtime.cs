@@ -299,6 +299,14 @@ namespace UnityEngine
 			}
 		}
 
+		// a component gets its Start before its first FixedUpdate or Update
+		static void RunStarts()
+		{
+			foreach (Component c in SceneComponents())
+				if (!c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled) && awoken.Contains(c) && started.Add(c))
+					Call(c, "Start");
+		}
+
 		/// <summary>Runs one frame of dt seconds of game time.</summary>
 		public static void Frame(float dt)
 		{
@@ -307,19 +315,18 @@ namespace UnityEngine
 			time += dt;
 			frameCount++;
 			Input.BeginFrame();
-			foreach (Component c in SceneComponents())
-				if (!c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled) && awoken.Contains(c) && started.Add(c))
-					Call(c, "Start");
 			fixedAccumulator += dt;
 			while (fixedAccumulator >= FixedStep)
 			{
 				fixedAccumulator -= FixedStep;
+				RunStarts();
 				float saved = deltaTime;
 				deltaTime = FixedStep;
 				ForEach("FixedUpdate");
 				RunCoroutines(false, true);
 				deltaTime = saved;
 			}
+			RunStarts();
 			ForEach("Update");
 			RunCoroutines(false, false);
 			ForEach("LateUpdate");
