@@ -9,19 +9,23 @@ public class InviteTests
 {
 	static void LoggedIn(GameSession g) => g.Until(() => AuthenticateInterface.status == AuthenticateInterface.STATUS.AUTHENTICATED && GoogleCloudInterface.working == 0);
 
-	// A one-page level, published through the game's own client.
-	static PW_Level Publish(GameSession g, string id, string name)
+	// Published through the game's own client (job 6's test play and price are not this job's).
+	static PW_Level Publish(GameSession g, PW_Level level)
 	{
-		PW_Level level = new PW_Level(LIST_LEVEL_TYPE.LOCAL) { name = name, createdAt = DateTime.Now };
-		if (id != null) level._id = id;
+		Game.instance.StartCoroutine(GoogleCloudInterface.instance.PublishLevel(level, true));
+		g.Until(() => GoogleCloudInterface.working == 0 && !string.IsNullOrEmpty(level.GetFirstPage().dataUrl));
+		return level;
+	}
+
+	// A blank one-page level under that id.
+	static PW_Level Blank(string id)
+	{
+		PW_Level level = new PW_Level(LIST_LEVEL_TYPE.LOCAL) { _id = id, name = "Blank", createdAt = DateTime.Now };
 		PW_Page page = level.NewPage();
 		page.pageData = new PW_PageData(page);
 		page.pageData.textureBackground = new Texture2D(64, 48);
 		level.thumb = new Texture2D(16, 16);
 		Data.instance.AddNewLevel(level, LIST_LEVEL_TYPE.LOCAL);
-		Data.instance.Save(LIST_LEVEL_TYPE.LOCAL);
-		Game.instance.StartCoroutine(GoogleCloudInterface.instance.PublishLevel(level, true));
-		g.Until(() => GoogleCloudInterface.working == 0 && !string.IsNullOrEmpty(level.GetFirstPage().dataUrl));
 		return level;
 	}
 
@@ -42,23 +46,22 @@ public class InviteTests
 		using GameSession g = new GameSession();
 		g.Start();
 		LoggedIn(g);
-		PW_Level level = Publish(g, null, "Hill");
+		PW_Level level = Publish(g, PublishTests.Build(g, "Hill"));
 
-		// The author names himself on the way to his levels, then shares the published one.
-		string output = g.Run("click OnClickSkipTutorial\nclick OnClickBuild\ntype inputField_Login Alice\nclick OnClickChangePseudo\nidle\nclick OnClickShareLevel 0");
-		Assert.IsType<StateListLevelsLocal>(g.State);
+		// The author shares it from his levels.
+		string output = g.Run("click OnClickShareLevel 0");
 		string url = Regex.Match(output, @"Invite \w+: .*""Hill"".* (https://\S+)").Groups[1].Value;
-		Assert.EndsWith("/" + level._id + "/Alice", url);
+		Assert.EndsWith("/" + level._id + "/Maker", url);
 
 		StateMainMenu menu = Open(g, "bob", url);
-		Assert.Equal("Accept invitation of Alice?", menu.text_invite.text);
+		Assert.Equal("Accept invitation of Maker?", menu.text_invite.text);
 		Assert.Contains(level._id, Game.instance.gameData.user.favorites);
 		PW_Level invited = Data.instance.FindListLevels(LIST_LEVEL_TYPE.CLOUD_FAVORITES).FindLevel(level._id);
 		Assert.Equal(1, invited.likes);
 
 		Assert.Contains("STATE: StateLoadLevel", g.Run("click PlayInvite"));
 		g.Until(() => g.State is StatePlayLevel);
-		Assert.True(invited.IsLoaded());
+		Assert.True(invited.IsLoaded() && invited.GetNumberOfShape(PW_Shape.SHAPE_TYPE.ALL) > 0);
 		Assert.True(File.Exists(invited.GetFileName(PW_Level.FILETYPE.PAGE_DATA, 0)));
 	}
 
@@ -68,7 +71,7 @@ public class InviteTests
 		using GameSession g = new GameSession();
 		g.Start();
 		LoggedIn(g);
-		PW_Level level = Publish(g, PW_Level.ToHex("Hill"), "Hill");
+		PW_Level level = Publish(g, Blank(PW_Level.ToHex("Hill")));
 
 		// The first search of "Hill" fails; its hex form is the level's id.
 		StateMainMenu menu = Open(g, "bob", "https://dyg.example/Hill/Alice");
