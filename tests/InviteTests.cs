@@ -71,12 +71,19 @@ public class InviteTests
 		using GameSession g = new GameSession();
 		g.Start();
 		LoggedIn(g);
-		PW_Level level = Publish(g, Blank(PW_Level.ToHex("Hill")));
+		PW_Level level = Blank(PW_Level.ToHex("Hill"));
+		level.description = "youtube=vid";
+		Publish(g, level);
 
 		// The first search of "Hill" fails; its hex form is the level's id.
 		StateMainMenu menu = Open(g, "bob", "https://dyg.example/Hill/Alice");
 		Assert.Contains(level._id, Game.instance.gameData.user.favorites);
 		Assert.Contains("STATE: StateLoadLevel", g.Run("click PlayInvite"));
+		// Its help video is offered behind a rewarded video, and none is ready.
+		PW_Level invited = Data.instance.FindListLevels(LIST_LEVEL_TYPE.CLOUD_FAVORITES).FindLevel(level._id);
+		Assert.Equal("youtube=vid", invited.description);
+		Process.SetState(typeof(StateDetailLevel), invited);
+		Assert.False(((StateDetailLevel)g.State).gameObject_sosButton.activeSelf);
 
 		// Neither form exists: the box offers it, accepting closes it and stays on the menu.
 		menu = Open(g, "carol", "https://dyg.example/Nowhere/Alice");
