@@ -33,6 +33,7 @@ public static class Prefabs
 		youtube.dialogChoosePlayer = s.Get<PlayerInterface>().choosePlayerDialog;
 
 		States(s);
+		BuildFromPhoto(s);
 	}
 
 	/// <summary>Clears the references that must stay empty, after the placeholders were given (Scene.Build calls it after Placeholders.Fill).</summary>
@@ -249,12 +250,12 @@ public static class Prefabs
 		setup.drawerSize = Drawer(setup.gameObject, "drawerSize", 200);
 		setup.drawerBack = Drawer(setup.gameObject, "drawerBack", 200);
 
-		// Crop corners (even indexes) at the corners of the 1024x768 sheet, midpoints between them.
+		// Crop corners (even indexes) at the corners of the 1024x768 sheet, midpoints between them; the index follows the name's first four characters.
 		StateBuildCropper cropper = State<StateBuildCropper>(s);
 		Vector2[] corners = { new Vector2(-512, 384), new Vector2(512, 384), new Vector2(512, -384), new Vector2(-512, -384) };
 		cropper.dots = Enumerable.Range(0, 8).Select(i =>
 		{
-			RectTransform r = (RectTransform)C(cropper.gameObject, "dot" + i, typeof(Image)).transform;
+			RectTransform r = (RectTransform)C(cropper.gameObject, "Dot_" + i, typeof(Image)).transform;
 			r.anchoredPosition = i % 2 == 0 ? corners[i / 2] : (corners[i / 2] + corners[(i / 2 + 1) % 4]) / 2;
 			return r;
 		}).ToArray();
@@ -365,5 +366,38 @@ public static class Prefabs
 		Img(C(g, "PointFull"), "ImageStarFull");
 		Stars(g, "score", 3);
 		return g;
+	}
+
+	// ---- job 3, build from a photo: the camera's size, the sliders and the title field as the scene wires them ----
+
+	static void BuildFromPhoto(Scene s)
+	{
+		// Orthographic size at zoom 1: a page (195 units) fills the screen's height at CameraZoom's zoom 120/70.
+		s.camera3D.GetComponent<Camera>().orthographicSize = 60;
+		// The GUI camera shows the canvas's 1024x768 layout (the cropper's sheet) whole: 768 units high.
+		s.cameraGUI.GetComponent<Camera>().orthographicSize = 384;
+		// The page's collider lies behind the sheet: a tap reaches the shapes' masks (just in front of the sheet) first.
+		s.Get<global::Game>().ecran.GetComponent<BoxCollider>().center = new Vector3(0, 0, 5);
+		StateBuildCompute compute = State<StateBuildCompute>(s);
+		compute.sliderBlack = Slider(compute.gameObject, "sliderBlack", 0, 1, PW_Color.DEFAUTL_BLACK, compute.OnSliderChangeBlack);
+		compute.sliderSat = Slider(compute.gameObject, "sliderSat", 0, 1, PW_Color.DEFAUTL_SAT, compute.OnSliderChangeSat);
+		StateBuildSetup setup = State<StateBuildSetup>(s);
+		setup.sliderZoom = Slider(setup.gameObject, "sliderZoom", 0.5f, 2f, 1f, setup.OnSliderChange);
+		setup.colorPickerSliderR = Slider(setup.gameObject, "colorPickerSliderR", 0, 1, 1, setup.OnSliderColorChange);
+		setup.colorPickerSliderG = Slider(setup.gameObject, "colorPickerSliderG", 0, 1, 1, setup.OnSliderColorChange);
+		setup.colorPickerSliderB = Slider(setup.gameObject, "colorPickerSliderB", 0, 1, 1, setup.OnSliderColorChange);
+		setup.inputFieldTitle = C(setup.gameObject, "inputFieldTitle", typeof(InputField)).GetComponent<InputField>();
+		setup.inputFieldTitle.onValueChanged.AddListener(t => setup.OnTitleChange());
+		setup.inputFieldTitle.onEndEdit.AddListener(t => setup.OnTitleValide());
+	}
+
+	static Slider Slider(GameObject parent, string name, float min, float max, float value, UnityEngine.Events.UnityAction changed)
+	{
+		Slider slider = C(parent, name, typeof(Slider)).GetComponent<Slider>();
+		slider.minValue = min;
+		slider.maxValue = max;
+		slider.value = value;
+		slider.onValueChanged.AddListener(v => changed());
+		return slider;
 	}
 }

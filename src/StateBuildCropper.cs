@@ -514,9 +514,7 @@ public class StateBuildCropper : StateProcess
 
 		texture2D =TextureScale2.ResizeTexture(texture2D,TextureScale2.ImageFilterMode.Average,CROPPER_SIZE,CROPPER_SIZE);
 
-		// Without a ".png" in the name this leaves it unchanged, and the loaded file is
-		// overwritten.
-		scenario.filename = scenario.filename.Replace(".png","_crop.png");
+		scenario.filename = Path.ChangeExtension(scenario.filename, null)+"_crop.png";
 
 		BinaryWriter writer = new BinaryWriter(new FileStream (scenario.filename, FileMode.Create));
 		writer.Write(texture2D.EncodeToPNG());

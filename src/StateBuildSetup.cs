@@ -225,8 +225,8 @@ public class StateBuildSetup : StateProcess
 		mainCamera = Game.instance.mainCamera3D;
 		mainCamera.orthographic = true;
 		mainCamera.backgroundColor = level.color.GetColor();
-		sliderZoom.value = level.zoom;
 		zoomDestination = level.zoom;
+		sliderZoom.value = level.zoom;
 
 		UpdateStartPosition();
 
@@ -941,7 +941,8 @@ public class StateBuildSetup : StateProcess
 
 	public void OnSliderChange()
 	{
-		level.runs = 0;
+		if(zoomDestination != sliderZoom.value)
+			level.runs = 0;
 		sliderText.text = ((int)(sliderZoom.value*100f))+"%";
 		zoomDestination = sliderZoom.value;
 		if(startingPoint != null)
@@ -1258,7 +1259,7 @@ public class StateBuildSetup : StateProcess
 			{
 				pageBackscreen = level.GetPage(selectedPage);
 			}
-			selectedShape.SetAction(shapeAction,(pageBackscreen != null || pageBackscreen.backscreenType == PW_Page.BACKSCREEN_TYPE.NONE) ? true : false );
+			selectedShape.SetAction(shapeAction,(pageBackscreen == null || pageBackscreen.backscreenType == PW_Page.BACKSCREEN_TYPE.NONE) ? true : false );
 			RefreshActionColor();
 			switch(shapeAction)
 			{
