@@ -249,7 +249,7 @@ public class StateListLevelsCampaign : StateProcess
 
                 PW_Level level = listLevels.GetLevel(j);
 
-                int score = PlayerPrefs.GetInt(level._id, 0);
+                int score = PlayerPrefs.GetInt(level._id, -1);
 
                 if (x == 1)
                 {

@@ -13,7 +13,7 @@ namespace GameServer
 {
 	// Plain HTTP server on 127.0.0.1. Everything is kept as JSON files in the data folder:
 	// users.json (accounts by id: password, token, profile, role, favorites), levels.json (published levels by id),
-	// campaign.json (array of campaign levels, read only), config.json ({api, message}, optional),
+	// campaign.json (array of campaign levels: only their runs change; seeded from campaign/ beside the server), config.json ({api, message}, optional),
 	// files/<folder>/<name> (uploaded files, served back under /files/).
 	// A level is the JSON object the client reads (GoogleCloudInterface.ToLevel): _id, name, description, status, difficulty,
 	// campaign ("S01E01"), mode, createdAt (needed), updatedAt, likes, runs, version, zoom, color {r,g,b,a}, startPosition {x,y},
@@ -35,6 +35,15 @@ namespace GameServer
 		{
 			dir = dataDir;
 			Directory.CreateDirectory(dir);
+			// A data folder without a campaign gets the one shipped beside the server (campaign/: campaign.json and files/campaign/).
+			string shipped = Path.Combine(AppContext.BaseDirectory, "campaign");
+			if (!File.Exists(Path.Combine(dir, "campaign.json")) && Directory.Exists(shipped))
+				foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+				{
+					string to = Path.Combine(dir, Path.GetRelativePath(shipped, file));
+					Directory.CreateDirectory(Path.GetDirectoryName(to));
+					File.Copy(file, to);
+				}
 			listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
@@ -279,10 +288,15 @@ namespace GameServer
 						return Json(Out(target, users, my, baseUrl));
 					}
 				case "/run":
-					if (target == null) return Error(out code, 404, "no such level");
-					target["runs"] = Int(target, "runs") + 1;
-					Write("levels.json", levels);
-					return Json(new JsonObject { ["runs"] = Int(target, "runs") });
+					{
+						// a published level or a campaign level
+						JsonArray campaign = Read("campaign.json", new JsonArray()).AsArray();
+						JsonObject run = target ?? campaign.FirstOrDefault(l => Str(l, "_id") == id)?.AsObject();
+						if (run == null) return Error(out code, 404, "no such level");
+						run["runs"] = Int(run, "runs") + 1;
+						if (target != null) Write("levels.json", levels); else Write("campaign.json", campaign);
+						return Json(new JsonObject { ["runs"] = Int(run, "runs") });
+					}
 				case "/publish":
 					{
 						var level = JsonNode.Parse(args.GetValueOrDefault("level") ?? "{}").AsObject();

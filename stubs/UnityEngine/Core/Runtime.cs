@@ -299,6 +299,13 @@ namespace UnityEngine
 			}
 		}
 
+		static void StartNew()
+		{
+			foreach (Component c in SceneComponents())
+				if (!c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled) && awoken.Contains(c) && started.Add(c))
+					Call(c, "Start");
+		}
+
 		/// <summary>Runs one frame of dt seconds of game time.</summary>
 		public static void Frame(float dt)
 		{
@@ -307,9 +314,7 @@ namespace UnityEngine
 			time += dt;
 			frameCount++;
 			Input.BeginFrame();
-			foreach (Component c in SceneComponents())
-				if (!c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled) && awoken.Contains(c) && started.Add(c))
-					Call(c, "Start");
+			StartNew();
 			fixedAccumulator += dt;
 			while (fixedAccumulator >= FixedStep)
 			{
@@ -319,6 +324,8 @@ namespace UnityEngine
 				ForEach("FixedUpdate");
 				RunCoroutines(false, true);
 				deltaTime = saved;
+				// scripts made or enabled during a fixed step start before the next step and before Update
+				StartNew();
 			}
 			ForEach("Update");
 			RunCoroutines(false, false);
