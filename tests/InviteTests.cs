@@ -46,15 +46,15 @@ public class InviteTests
 		using GameSession g = new GameSession();
 		g.Start();
 		LoggedIn(g);
-		PW_Level level = Publish(g, PublishTests.Build(g, "Hill"));
+		PW_Level level = Publish(g, BuildTests.BuildLevel(g, "Hill"));
 
 		// The author shares it from his levels.
 		string output = g.Run("click OnClickShareLevel 0");
 		string url = Regex.Match(output, @"Invite \w+: .*""Hill"".* (https://\S+)").Groups[1].Value;
-		Assert.EndsWith("/" + level._id + "/Maker", url);
+		Assert.EndsWith("/" + level._id + "/Alice", url);
 
 		StateMainMenu menu = Open(g, "bob", url);
-		Assert.Equal("Accept invitation of Maker?", menu.text_invite.text);
+		Assert.Equal("Accept invitation of Alice?", menu.text_invite.text);
 		Assert.Contains(level._id, Game.instance.gameData.user.favorites);
 		PW_Level invited = Data.instance.FindListLevels(LIST_LEVEL_TYPE.CLOUD_FAVORITES).FindLevel(level._id);
 		Assert.Equal(1, invited.likes);
