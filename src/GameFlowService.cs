@@ -349,6 +349,7 @@ public class GameFlowService : MonoBehaviour
             saveRequest = true;
             if (debug) Debug.Log("gameFlow.unlocks["+ unlockStr + "] = true;");
             gameFlow.unlocks[unlockStr] = true;
+            Game.instance.gameData.SetSkinValue(unlockRequest.unlockSkin, unlockRequest.unlockSkinValue);
             access_ChoosePlayer.Refresh();
             unlockRequest.unlockSkin.Apply(unlockRequest.unlockSkinValue);
             unlock_dialog.SetActive(false);

@@ -1,0 +1,81 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Job 9: characters, skins and powers: chosen in the choose-player dialog, unlocked with diamonds, applied in play.
+public class CharacterTests
+{
+	static GameFlowService Flow => GameFlowService.instance;
+	static Access_ChoosePlayer Dialog => Flow.access_ChoosePlayer;
+	static Access_ButtonSkin Button(string name) => Dialog.buttonSkins.First(b => b.name == name);
+	static string Price(Access_ButtonSkin b) => b.imageCoins[0].GetComponentInChildren<UnityEngine.UI.Text>().text;
+
+	// Buys a character through its unlock dialog (the way a tap on its cell opens it).
+	static void Buy(GameSession g, PLAYER_TYPE type)
+	{
+		Flow.AddDiamonds(Prices.GetPrice(type), "test");
+		Flow.OpenUnlockDialogPlayer(type);
+		g.Run("click BuyDialog_OK");
+	}
+
+	[Fact]
+	public void SkinPriceHalvesOnceTheFullPackIsClaimed()
+	{
+		using GameSession g = new GameSession();
+		g.Start();
+		Flow.SetProgress(2, 1);
+		g.Run("click OnClick_ChoosePlayer");
+		Buy(g, PLAYER_TYPE.ANIMAL_DOG);
+		Flow.SetPlayerScore(PLAYER_TYPE.ANIMAL_DOG, 1f);
+		g.Run("click OnClick_Character@2");
+		Assert.Equal(PLAYER_TYPE.ANIMAL_DOG, Game.instance.gameData.playerType);
+		Access_ButtonSkin head = Button("ButtonSkin0");
+		Skin skin = head.skin;
+		int full = skin.sets[1].GetPrice();
+		Assert.Equal(full.ToString(), Price(head));
+		g.Run("click OnClick_ButtonSkin@1 1");
+		Assert.Equal(full.ToString(), Flow.unlock_price.text);
+
+		g.Run("press ButtonFull_Main");
+		Assert.True(PlayerPrefs.HasKey("FU_ANIMAL_DOG"));
+		Assert.Equal((full / 2).ToString(), Price(head));
+		g.Run("click OnClick_ButtonSkin@1 1");
+		Assert.Equal((full / 2).ToString(), Flow.unlock_price.text);
+		Flow.AddDiamonds(full / 2, "test");
+		g.Run("click BuyDialog_OK");
+		Assert.Equal(0, Flow.GetDiamonds());
+		Assert.True(Flow.IsUnlocked(skin.GetUnlockName(1)));
+		Assert.True(skin.sets[1].gameObjectToActive.activeSelf);
+		Assert.False(skin.sets[0].gameObjectToActive.activeSelf);
+		Assert.Equal(1, Game.instance.gameData.GetSkinValue(skin));
+	}
+
+	[Fact]
+	public void PowerActsOnlyOnceUnlocked()
+	{
+		using GameSession g = new GameSession();
+		g.Start();
+		PlayerControlMario Spawn(PLAYER_TYPE type)
+		{
+			PlayerControlMario p = Object.Instantiate(PlayerInterface.instance.FindPlayer(type));
+			p.level = new PW_Level(LIST_LEVEL_TYPE.LOCAL);
+			g.Run("run 0.5");
+			return p;
+		}
+		int Players() => Object.FindObjectsOfType<PlayerControlMario>().Length;
+
+		PlayerControlMario bear = Spawn(PLAYER_TYPE.ANIMAL_BEAR);
+		Assert.Equal(POWER_TYPE.DOUBLE_ME, bear.playerPower);
+		g.Run("key Power 3");
+		Assert.Equal(1, Players());
+
+		Flow.AddDiamonds(Prices.GetPrice(POWER_TYPE.DOUBLE_ME), "test");
+		Flow.OpenUnlockDialogPower(PLAYER_TYPE.ANIMAL_BEAR);
+		Flow.BuyDialog_OK();
+		Assert.True(Flow.IsUnlocked(POWER_TYPE.DOUBLE_ME));
+		Object.Destroy(bear.gameObject);
+		Spawn(PLAYER_TYPE.ANIMAL_BEAR);
+		g.Run("key Power 3");
+		Assert.Equal(2, Players());
+	}
+}
