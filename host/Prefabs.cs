@@ -194,7 +194,6 @@ public static class Prefabs
 		b.imageMainButton = Wire(C(c, name + "_Main", typeof(Image)), b, "OnClick_ButtonSkin").GetComponent<Image>();
 		b.imageMainChoice = Img(c, "MainChoice");
 		b.textSkinName = Txt(c, "SkinName");
-		b.textUnlock = Txt(c, "Unlock");
 		b.gameObject_new = C(c, "new");
 		b.gameObject_locked = C(c, "locked");
 		GameObject panel = b.panel = C(c, "panel", typeof(Image));
@@ -203,6 +202,8 @@ public static class Prefabs
 		b.text_unlockPrice = Txt(panel, "price");
 		b.text_unlockPowerTitle = Txt(panel, "powerTitle");
 		b.text_unlockPowerDesc = Txt(panel, "powerDesc");
+		// The power's panel button: unlocks the power (or closes the panel once it is unlocked).
+		b.textUnlock = Txt(mode == Access_ButtonSkin.MODE.POWER ? Wire(C(panel, name + "_Unlock", typeof(Image)), b, "OnClick_ButtonSkin", 0) : c, "Unlock");
 		int choices = mode == Access_ButtonSkin.MODE.SKIN ? 3 : 0;
 		b.imageChoices = Enumerable.Range(0, choices).Select(i => Img(Wire(C(panel, name + "_Choice" + i), b, "OnClick_ButtonSkin", i), "Image")).ToArray();
 		int coins = mode == Access_ButtonSkin.MODE.SKIN ? choices - 1 : mode == Access_ButtonSkin.MODE.POWER ? 1 : 0;

@@ -19,6 +19,44 @@ public class CharacterTests
 	}
 
 	[Fact]
+	public void CharacterBoughtWithDiamondsIsUnlockedChosenAndKeptAfterRestart()
+	{
+		using GameSession g = new GameSession();
+		g.Start();
+		const PLAYER_TYPE dog = PLAYER_TYPE.ANIMAL_DOG;
+		int price = Prices.GetPrice(dog);
+		// Not reached in the adventure yet: the tap only punches the lock.
+		g.Run("click OnClick_ChoosePlayer\nclick OnClick_Character@2");
+		Assert.False(Flow.unlock_dialog.activeSelf);
+
+		Flow.SetProgress(2, 1);
+		g.Run("click OnClick_ChoosePlayer");
+		Access_SelectPlayer cell = Object.FindObjectsOfType<Access_SelectPlayer>()[1];
+		Assert.Equal(dog, cell.GetPlayerType());
+		Assert.True(cell.gameObject_coin.activeSelf);
+		Assert.Equal(price.ToString(), cell.text_coin.text);
+		g.Run("click OnClick_Character@2\nclick BuyDialog_OK");
+		Assert.Equal(price.ToString(), Flow.unlock_price.text);
+		Assert.True(IAPInterface.instance.gameObject_PurchaseDialog.activeSelf);
+		Assert.False(Flow.IsUnlocked(Unlocking.GetUnlockName(dog)));
+
+		Flow.AddDiamonds(price + 3, "test");
+		g.Run("click BuyDialog_OK");
+		Assert.True(Flow.IsUnlocked(Unlocking.GetUnlockName(dog)));
+		Assert.Equal(3, Flow.GetDiamonds());
+		Assert.False(Flow.unlock_dialog.activeSelf);
+		g.Run("click OnClick_Character@2");
+		Assert.True(Dialog.dialog_PageDetail.activeSelf);
+		g.Run("click OnClick_OK");
+		Assert.False(Dialog.gameObject.activeSelf);
+		Assert.Equal(dog, Game.instance.gameData.playerType);
+
+		g.Start();
+		Assert.True(Flow.IsUnlocked(Unlocking.GetUnlockName(dog)));
+		Assert.Equal(dog, Game.instance.gameData.playerType);
+	}
+
+	[Fact]
 	public void SkinPriceHalvesOnceTheFullPackIsClaimed()
 	{
 		using GameSession g = new GameSession();
@@ -77,5 +115,18 @@ public class CharacterTests
 		Spawn(PLAYER_TYPE.ANIMAL_BEAR);
 		g.Run("key Power 3");
 		Assert.Equal(2, Players());
+
+		// Unlocked, CHANGE_SIZE cycles the scale: bigger, smaller, back.
+		Flow.AddDiamonds(Prices.GetPrice(POWER_TYPE.CHANGE_SIZE), "test");
+		Flow.OpenUnlockDialogPower(PLAYER_TYPE.ALICE);
+		Flow.BuyDialog_OK();
+		foreach (PlayerControlMario p in Object.FindObjectsOfType<PlayerControlMario>()) Object.Destroy(p.gameObject);
+		PlayerControlMario alice = Spawn(PLAYER_TYPE.ALICE);
+		float x = alice.transform.localScale.x;
+		foreach (float f in new[] { 1.6f, 0.7f, 1f })
+		{
+			g.Run("key Power 3\nrun 0.5");
+			Assert.Equal(x * f, alice.transform.localScale.x, 3);
+		}
 	}
 }
