@@ -54,6 +54,14 @@ public class CharacterTests
 		g.Start();
 		Assert.True(Flow.IsUnlocked(Unlocking.GetUnlockName(dog)));
 		Assert.Equal(dog, Game.instance.gameData.playerType);
+
+		// Played from my levels, the chosen character is the one spawned.
+		BuildTests.BuildLevel(g, "Hill");
+		g.Run("click OnClickPlayLevel 0");
+		g.Until(() => g.State is StatePlayLevel && PlayerControl.instance != null);
+		PlayerControlMario spawned = Assert.IsType<PlayerControlMario>(PlayerControl.instance);
+		Assert.Equal("Player", spawned.gameObject.name);
+		Assert.Equal(dog, spawned.type);
 	}
 
 	[Fact]
@@ -86,6 +94,15 @@ public class CharacterTests
 		Assert.True(skin.sets[1].gameObjectToActive.activeSelf);
 		Assert.False(skin.sets[0].gameObjectToActive.activeSelf);
 		Assert.Equal(1, Game.instance.gameData.GetSkinValue(skin));
+
+		// The bought set is the one the character wears in play.
+		g.Run("click OnClick_OK");
+		BuildTests.BuildLevel(g, "Hill");
+		g.Run("click OnClickPlayLevel 0");
+		g.Until(() => g.State is StatePlayLevel && PlayerControl.instance != null);
+		Skin worn = ((PlayerControlMario)PlayerControl.instance).skins[0];
+		Assert.True(worn.sets[1].gameObjectToActive.activeInHierarchy);
+		Assert.False(worn.sets[0].gameObjectToActive.activeInHierarchy);
 	}
 
 	[Fact]
