@@ -10,14 +10,6 @@ public class CharacterTests
 	static Access_ButtonSkin Button(string name) => Dialog.buttonSkins.First(b => b.name == name);
 	static string Price(Access_ButtonSkin b) => b.imageCoins[0].GetComponentInChildren<UnityEngine.UI.Text>().text;
 
-	// Buys a character through its unlock dialog (the way a tap on its cell opens it).
-	static void Buy(GameSession g, PLAYER_TYPE type)
-	{
-		Flow.AddDiamonds(Prices.GetPrice(type), "test");
-		Flow.OpenUnlockDialogPlayer(type);
-		g.Run("click BuyDialog_OK");
-	}
-
 	[Fact]
 	public void CharacterBoughtWithDiamondsIsUnlockedChosenAndKeptAfterRestart()
 	{
@@ -31,7 +23,9 @@ public class CharacterTests
 
 		Flow.SetProgress(2, 1);
 		g.Run("click OnClick_ChoosePlayer");
-		Access_SelectPlayer cell = Object.FindObjectsOfType<Access_SelectPlayer>()[1];
+		Access_SelectPlayer[] cells = Object.FindObjectsOfType<Access_SelectPlayer>();
+		Assert.Equal((int)PLAYER_TYPE.COUNT, cells.Length);
+		Access_SelectPlayer cell = cells[1];
 		Assert.Equal(dog, cell.GetPlayerType());
 		Assert.True(cell.gameObject_coin.activeSelf);
 		Assert.Equal(price.ToString(), cell.text_coin.text);
@@ -71,7 +65,9 @@ public class CharacterTests
 		g.Start();
 		Flow.SetProgress(2, 1);
 		g.Run("click OnClick_ChoosePlayer");
-		Buy(g, PLAYER_TYPE.ANIMAL_DOG);
+		Flow.AddDiamonds(Prices.GetPrice(PLAYER_TYPE.ANIMAL_DOG), "test");
+		Flow.OpenUnlockDialogPlayer(PLAYER_TYPE.ANIMAL_DOG);
+		g.Run("click BuyDialog_OK");
 		Flow.SetPlayerScore(PLAYER_TYPE.ANIMAL_DOG, 1f);
 		g.Run("click OnClick_Character@2");
 		Assert.Equal(PLAYER_TYPE.ANIMAL_DOG, Game.instance.gameData.playerType);
@@ -79,13 +75,13 @@ public class CharacterTests
 		Skin skin = head.skin;
 		int full = skin.sets[1].GetPrice();
 		Assert.Equal(full.ToString(), Price(head));
-		g.Run("click OnClick_ButtonSkin@1 1");
+		g.Run("press ButtonSkin0_Main\npress ButtonSkin0_Choice1");
 		Assert.Equal(full.ToString(), Flow.unlock_price.text);
 
 		g.Run("press ButtonFull_Main");
 		Assert.True(PlayerPrefs.HasKey("FU_ANIMAL_DOG"));
 		Assert.Equal((full / 2).ToString(), Price(head));
-		g.Run("click OnClick_ButtonSkin@1 1");
+		g.Run("press ButtonSkin0_Main\npress ButtonSkin0_Choice1");
 		Assert.Equal((full / 2).ToString(), Flow.unlock_price.text);
 		Flow.AddDiamonds(full / 2, "test");
 		g.Run("click BuyDialog_OK");
