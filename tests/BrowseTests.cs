@@ -107,4 +107,21 @@ public class BrowseTests
 		g.Run("click OnClickPrevious");
 		Assert.Equal("Random", Cell(g, 6));
 	}
+
+	[Fact]
+	public void CatalogueFollowsTheChosenSortOrder()
+	{
+		using GameSession g = new GameSession();
+		g.Start();
+		GameFlowService.instance.SetProgress(3, 1);
+		g.Run("click OnClickPlay\nclick OnClickPlayCatalog\nclick OnClickEasy\nidle");
+		PW_ListLevels list = Data.instance.FindListLevels(LIST_LEVEL_TYPE.CLOUD_EASY);
+		list.AddOrReplace(new PW_Level(LIST_LEVEL_TYPE.CLOUD_EASY) { name = "Old", createdAt = new System.DateTime(2020, 1, 1) });
+		list.AddOrReplace(new PW_Level(LIST_LEVEL_TYPE.CLOUD_EASY) { name = "New", createdAt = new System.DateTime(2024, 1, 1) });
+		g.Run("click OnClickPrevious");
+		Assert.Equal("New", list.GetLevel(0).name);
+		g.Run("click OnClickSortBy");
+		Assert.Equal(PW_ListLevels.SORT_BY.REVERSE_CREATE_DATE, ((StateListLevelsCloud)g.State).sortBy);
+		Assert.Equal("Old", list.GetLevel(0).name);
+	}
 }
