@@ -81,7 +81,7 @@ public class MyLevelsTests
 		}
 		string share = g.Run("press Button_Share " + Cell(a));
 		Assert.Contains("Invite ", share);
-		Assert.Contains("/" + a._id + "/Maker", share);
+		Assert.Contains("/" + a._id + "/Alice", share);
 
 		// another player rates them: Alps easy, Bays rejected for personal content
 		g.Start(Path.Combine(Path.GetDirectoryName(g.Data), "other"));

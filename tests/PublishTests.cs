@@ -8,20 +8,8 @@ using Xunit;
 // Job 6: publish a level to the game's server after a won test play, paid with diamonds, then share it.
 public class PublishTests
 {
-	/// <summary>Builds a level from a drawing as the user does (gallery, crop, compute, set-up in ESCAPE mode, named) and saves it: back on my levels.</summary>
-	internal static PW_Level Build(GameSession g, string name)
-	{
-		if (g.State is StateMainMenu) g.Run("click OnClickSkipTutorial\nclick OnClickBuild\ntype inputField_Login Maker\nclick OnClickChangePseudo\nidle");
-		if (g.State is StateBuildSlides) g.Run(string.Concat(Enumerable.Repeat("click OnClickNext\n", 9)));
-		if (g.State is StateListLevelsLocal) g.Run("click OnClickAddLevel\nclick OnClickOK");
-		g.Run("click OnClickGalery\npick " + g.Drawing(name) + "\nrun 1\nclick OnClickCrop");
-		g.Until(() => g.State is StateBuildCompute c && c.buttonsList.activeSelf);
-		g.Run("click OnClickGO");
-		g.Until(() => g.State is StateBuildSetup);
-		g.Run("type inputFieldTitle " + name + "\nclick OnModeLeave\nclick OnClickClose\nidle");
-		Assert.IsType<StateListLevelsLocal>(g.State);
-		return Data.instance.LoadListLevels(LIST_LEVEL_TYPE.LOCAL).FindLevelByName(name);
-	}
+	/// <summary>A level built as the user does, in ESCAPE mode (a test play can be won without collisions).</summary>
+	internal static PW_Level Build(GameSession g, string name) => BuildTests.BuildLevel(g, name, null, "click OnModeLeave");
 
 	/// <summary>From my levels: edit the level, open the publish screen and win the test play it asks for first.</summary>
 	internal static void ToPublish(GameSession g, PW_Level level)
@@ -67,7 +55,7 @@ public class PublishTests
 		Assert.Equal(File.ReadAllBytes(Path.Combine(g.Data, "LOCAL", level._id + "_0.dat")), Get(g, s["pages"][0]["dataUrl"]));
 		Assert.Equal(File.ReadAllBytes(Path.Combine(g.Data, "LOCAL", level._id + "s.png")), Get(g, s["thumb_url"]));
 		Assert.Equal(File.ReadAllBytes(Path.Combine(g.Data, "LOCAL", level._id + "_0.png")), Get(g, s["pages"][0]["backgroundUrl"]));
-		Assert.Contains("/" + level._id + "/Maker", output.Split('\n').First(l => l.StartsWith("Invite ")));
+		Assert.Contains("/" + level._id + "/Alice", output.Split('\n').First(l => l.StartsWith("Invite ")));
 		Assert.Contains("CrewPanel_Status/Text] IN REVIEW...", g.Run("screen"));
 
 		// another player finds it among the levels to rate
