@@ -18,7 +18,6 @@ namespace UnityEngine
 		public Rect rect = new Rect(0, 0, 1, 1);
 
 		public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera");
-		public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
 		public int pixelWidth => Screen.width;
 		public int pixelHeight => Screen.height;
 		public float aspect => (float)Screen.width / Screen.height;

@@ -85,7 +85,6 @@ namespace UnityEngine
 		public static int touchCount => touch == null ? 0 : 1;
 		public static Touch[] touches => touch == null ? new Touch[0] : new[] { touch.Value };
 		public static Touch GetTouch(int i) => touches[i];
-		public static bool touchSupported => true;
 		public static bool multiTouchEnabled { get; set; }
 		public static Vector3 mousePosition => touch == null ? Vector3.zero : (Vector3)touch.Value.position;
 		public static bool GetMouseButton(int b) => b == 0 && touch != null && touch.Value.phase != TouchPhase.Ended;

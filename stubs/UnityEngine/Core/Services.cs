@@ -11,17 +11,14 @@ namespace UnityEngine
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static class Time
 	{
 		public static float time => Runtime.time;
 		public static float deltaTime => Runtime.deltaTime;
-		public static float unscaledDeltaTime => Runtime.deltaTime;
 		public static float fixedDeltaTime { get => Runtime.FixedStep; set { } }
 		public static float timeScale { get; set; } = 1f;
 		public static float realtimeSinceStartup => Runtime.time;
-		public static float timeSinceLevelLoad => Runtime.time;
 		public static int frameCount => Runtime.frameCount;
 	}
 
@@ -46,8 +43,6 @@ namespace UnityEngine
 		public static string deviceModel => "Host device";
 		public static string deviceName => "host";
 		public static DeviceType deviceType => DeviceType.Handheld;
-		public static string operatingSystem => "Android (host stand-in)";
-		public static string deviceUniqueIdentifier => "host-device";
 	}
 
 	public static class Application
@@ -60,18 +55,15 @@ namespace UnityEngine
 		public static string identifier => "com.paper.levels";
 		public static string version => "1.0";
 		public static string loadedLevelName => "Main";
-		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
 		public static bool isEditor => false;
 		public static int targetFrameRate { get; set; }
 		public static bool runInBackground { get; set; }
-		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static void OpenURL(string url) => Runtime.Print("OPEN URL: " + url);
 		public static void Quit() { Runtime.Print("QUIT"); Runtime.QuitRequested = true; }
 	}
 
 	public static class Debug
 	{
-		public static bool isDebugBuild => true;
 		public static void Log(object message) => Runtime.Print("LOG: " + message);
 		public static void Log(object message, Object context) => Log(message);
 		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));

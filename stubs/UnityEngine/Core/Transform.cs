@@ -54,7 +54,6 @@ namespace UnityEngine
 		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null, true); }
 
 		public Transform Find(string path)
 		{
@@ -68,7 +67,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string path) => Find(path);
 
 		public Matrix4x4 localToWorldMatrix => _parent == null ? Matrix4x4.TRS(localPosition, localRotation, localScale) : _parent.localToWorldMatrix * Matrix4x4.TRS(localPosition, localRotation, localScale);
 		public Vector3 position
@@ -89,14 +87,12 @@ namespace UnityEngine
 		public Vector3 forward { get => rotation * Vector3.forward; }
 
 		public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 local = _parent == null ? p : _parent.InverseTransformPoint(p);
 			Vector3 v = Quaternion.Inverse(localRotation) * (local - localPosition);
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
 		public void Translate(Vector3 v) => Translate(v, Space.Self);
 		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
