@@ -105,6 +105,7 @@ public static class Prefabs
 		pi.powers = Enumerable.Range(0, (int)POWER_TYPE.COUNT).Select(i => new PowerDef { power = (POWER_TYPE)i, actionnable = Actionnable((POWER_TYPE)i), icon = Blank.Sprite("power_" + (POWER_TYPE)i) }).ToArray();
 		pi.gameObject_Shield = Scene.Prefab("Shield", typeof(CircleCollider2D));
 		GameObject fire = Scene.Prefab("FireBallBlue", typeof(FireBall), typeof(CircleCollider2D));
+		fire.GetComponent<CircleCollider2D>().isTrigger = true;
 		fire.GetComponent<FireBall>().ball = C(fire, "ball", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 		pi.prefab_FireBallBlue = fire.GetComponent<FireBall>();
 		GameObject blue = Scene.Prefab("BlueElement", typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider2D), typeof(ShapeAction));

@@ -21,9 +21,17 @@ public class AdventureTests
 		// one object per shape under the page, the player at the start position
 		Assert.Equal(level.GetFirstPage().pageData.shapes.Count, level.GetFirstPage().gameObject.GetComponentsInChildren<ShapeAction>().Length);
 		Assert.Equal(level.startPosition.x, PlayerControl.instance.transform.position.x, 1);
-		// no collisions here: the player leaves the sheet, the victory of ESCAPE
-		g.Run("key Horizontal+ 5");
+		// the player lands on the black line and walks along it until the green stops it
+		Transform body = PlayerControl.instance.transform;
+		g.Run("run 0.5\nkey Horizontal+ 40");
+		Assert.Equal(21f, PlayerControl.instance.transform.position.y, 0);
+		Assert.InRange(PlayerControl.instance.transform.position.x, 330f, 340f);
+		// back, then a run and a jump onto the green, which throws the player higher than a jump goes, over it and off the sheet: the victory of ESCAPE
+		g.Run("key Horizontal- 15\nrun 0.3\nkey Horizontal+ 6\nkey Horizontal+,Jump 10");
+		Input.SetHeld("Horizontal+", true);
+		g.Until(() => body.position.y > 65f, 30);
 		g.Until(() => g.State is StateVictory);
+		Input.SetHeld("Horizontal+", false);
 		Assert.Equal(2, GameFlowService.instance.GetUnlockedEpisode());
 		Assert.Equal(3, PlayerPrefs.GetInt(level._id));
 		Assert.Equal(diamonds + Prices.GetLevelReward(3), GameFlowService.instance.GetDiamonds());
@@ -125,33 +133,27 @@ public class AdventureTests
 		Assert.Equal(LEVEL_MODE.MARIO_KILL_ALL_BLUE, level.config.mode);
 		Process.SetState(typeof(StateLoadLevel), level);
 		g.Until(() => g.State is StatePlayLevel && level.IsMeshesLoaded() && PlayerControl.instance != null);
-		// falling below the pages is the injury: the level starts again
-		int tries = StatePlayLevel.retryCount;
-		g.Until(() => StatePlayLevel.retryCount > tries && PlayerControl.instance != null);
-
+		// the player starts above the red: landing on it is the injury, the level starts again
 		PlayerControl player = PlayerControl.instance;
-		ShapeAction Shape(PW_Shape.SHAPE_TYPE t) => Object.FindObjectsOfType<ShapeAction>().First(s => s.shape.type == t && !s.killed && s.awakeAlarm < 0);
-		// the player on green bounces up
-		ShapeAction green = new GameObject("green").AddComponent<ShapeAction>();
-		green.shape = new PW_Shape(PW_Shape.SHAPE_TYPE.GREEN);
-		green.level = level;
-		player.PW_OnCollisionEnter(green, Vector2.zero, Vector2.up);
-		Assert.True(player.GetComponent<Rigidbody2D>().velocity.y > 0);
-		// red kills: the level starts again
-		player.PW_OnCollisionEnter(Shape(PW_Shape.SHAPE_TYPE.RED), Vector2.zero, Vector2.up);
-		Assert.True(player.dead);
-		g.Until(() => PlayerControl.instance != null && PlayerControl.instance != player);
+		int tries = StatePlayLevel.retryCount;
+		g.Until(() => player.dead);
+		g.Until(() => StatePlayLevel.retryCount > tries && PlayerControl.instance != null && PlayerControl.instance != player);
 
-		// standing on the ground (held, as a collision would), the player touches each blue: it awakes, falls off and is gone
-		player = PlayerControl.instance;
-		player.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePosition;
-		g.Run("run 0.2");
-		Assert.Equal(2, level.CountShapeRecon(PW_Shape.SHAPE_TYPE.BLUE));
-		ShapeAction blue = Shape(PW_Shape.SHAPE_TYPE.BLUE);
-		player.PW_OnCollisionEnter(blue, Vector2.zero, Vector2.down);
-		player.PW_OnCollisionEnter(Shape(PW_Shape.SHAPE_TYPE.BLUE), Vector2.zero, Vector2.down);
-		g.Run("run 0.5");
-		Assert.NotNull(blue.GetComponent<Rigidbody2D>());
+		// put beside a floating blue, the player jumps into it: it awakes, falls and is pushed into the red, which destroys it
+		ShapeAction Blue(float x) => Object.FindObjectsOfType<ShapeAction>().First(s => s.shape.type == PW_Shape.SHAPE_TYPE.BLUE && Mathf.Abs(s.transform.position.x - x) < 20);
+		foreach ((float x, float from, string toward) in new[] { (335.7f, 346.5f, "Horizontal-"), (262.6f, 251.5f, "Horizontal+") })
+		{
+			ShapeAction blue = Blue(x);
+			player = PlayerControl.instance;
+			player.transform.position = new Vector3(from, 21f, player.transform.position.z);
+			player.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+			g.Run("run 0.2\nkey Jump 8\nrun 0.5");
+			Assert.NotNull(blue.GetComponent<Rigidbody2D>());
+			Assert.InRange(blue.transform.position.y, 25f, 32f);
+			g.Run("key " + toward + " 30");
+			Assert.True(blue.killed);
+			Assert.False(player.dead);
+		}
 		g.Until(() => g.State is StateVictory);
 		Assert.Equal(0, level.CountShapeRecon(PW_Shape.SHAPE_TYPE.BLUE));
 	}

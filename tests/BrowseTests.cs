@@ -50,13 +50,13 @@ public class BrowseTests
 		Assert.Equal("1", Server(g, "levels.json")[levels[1]._id]["likes"].ToString());
 
 		int diamonds = GameFlowService.instance.GetDiamonds();
-		g.Run("click OnClickPlay\nidle");
+		g.Run("click OnClickPlay\nidle\nkey Horizontal+ 120");
 		g.Until(() => g.State is StateVictory);
 		g.Run("idle");
 		Assert.Equal(diamonds + 10, GameFlowService.instance.GetDiamonds());
 		Assert.Equal(4, GameFlowService.instance.RemainingWinByDay());
 		Assert.Equal("1", Server(g, "levels.json")[levels[1]._id]["runs"].ToString());
-		Assert.Contains("STATE: StateLoadLevel", g.Run("click OnClickRandom\nidle"));
+		Assert.Contains("STATE: StateLoadLevel", g.Run("click OnClickRandom\nidle\nkey Horizontal+ 120"));
 		g.Until(() => g.State is StateVictory);
 
 		g.Run("click OnClickClose\nclick OnClickClose\nclick OnClickClose\nclick OnClickFavorites\nidle");

@@ -32,7 +32,7 @@ public class BuildTests
 	{
 		using GameSession g = new GameSession();
 		g.Start();
-		PW_Level level = BuildLevel(g, "Blobs", null, "set sliderZoom 1.2\nrun 1\nclick OnClickNextMode\nclick OnModeLeave\nclick OnClickPlay\nrun 4");
+		PW_Level level = BuildLevel(g, "Blobs", null, "set sliderZoom 1.2\nrun 1\nclick OnClickNextMode\nclick OnModeLeave\nclick OnClickPlay\nkey Horizontal+ 120");
 		Assert.Equal(1, level.runs);
 		string id = level._id, dir = Path.Combine(g.Data, "LOCAL", id);
 		Assert.True(File.Exists(dir + "s.png") && File.Exists(dir + "_0.png") && File.Exists(dir + "_0.dat"));

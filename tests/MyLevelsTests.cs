@@ -23,6 +23,7 @@ public class MyLevelsTests
 
 		Assert.Contains("STATE: StateLoadLevel", g.Run("press Button_Play " + Cell(a)));
 		g.Until(() => g.State is StatePlayLevel);
+		g.Run("key Horizontal+ 120");
 		g.Until(() => g.State is StateListLevelsLocal);
 		Assert.True(Mine.FindLevel(a._id).runs > 0);
 		Assert.Contains("STATE: StateBuildSetup", g.Run("press Button_Edit " + Cell(a)));

@@ -16,7 +16,7 @@ public class PublishTests
 	{
 		g.Run("press Button_Edit " + (Data.instance.LoadListLevels(LIST_LEVEL_TYPE.LOCAL).FindLevelIndex(level._id) + 1) + "\nidle\nclick OnClickPublish");
 		Assert.IsType<StateBuildPublish>(g.State);
-		Assert.Contains("STATE: StatePlayLevel", g.Run("click OnClickPublish"));
+		Assert.Contains("STATE: StatePlayLevel", g.Run("click OnClickPublish\nkey Horizontal+ 120"));
 		g.Until(() => g.State is StateBuildPublish p && p.button_publish.activeSelf);
 		Assert.True(level.runs > 0);
 		g.Run("click OnClickPublish\nclick OnClickPublishYES");

@@ -62,7 +62,7 @@ public class RateTests
 		Assert.Equal("Anna", unrated.text_Author.text);
 		Assert.NotNull(unrated.rawImage_levelThumb.texture);
 
-		string played = g.Run("click OnClickFirstDialogOK\nclick OnClickPlay\nidle");
+		string played = g.Run("click OnClickFirstDialogOK\nclick OnClickPlay\nidle\nkey Horizontal+ 120");
 		g.Until(() => g.State is StateUnratedLevel u && u.gameObject_dialogSelectDifficulty.activeSelf);
 		Assert.Contains("STATE: StatePlayLevel", played);
 		Assert.Equal("1", Field(g, level._id, "runs"));

@@ -72,6 +72,7 @@ namespace UnityEngine
 			objects.Clear(); coroutines.Clear(); awoken.Clear(); started.Clear(); toDestroy.Clear();
 			SceneLoaded = false; QuitRequested = false; time = 0; frameCount = 0; fixedAccumulator = 0; PendingRequests = 0;
 			Input.Reset();
+			World2D.Reset();
 		}
 
 		internal static void Register(GameObject g) => objects.Add(g);
@@ -323,6 +324,7 @@ namespace UnityEngine
 				float saved = deltaTime;
 				deltaTime = FixedStep;
 				ForEach("FixedUpdate");
+				World2D.Step(FixedStep);
 				RunCoroutines(false, true);
 				deltaTime = saved;
 			}

@@ -1,9 +1,10 @@
-// Stand-in for Unity's 2D colliders: bounds from their points, size or radius and the transform (no contact solving). Not the real engine.
+// Stand-in for Unity's 2D colliders: their shape data (World2D makes the fixtures) and bounds from their points, size or radius and the transform. Not the real engine.
 namespace UnityEngine
 {
 	public class Collider2D : Behaviour
 	{
 		public Vector2 offset { get; set; }
+		public bool isTrigger { get; set; }
 		internal virtual Bounds localBounds => new Bounds(offset, Vector3.zero);
 		public Bounds bounds => Physics.WorldBounds(transform, localBounds);
 

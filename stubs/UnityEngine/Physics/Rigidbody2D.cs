@@ -1,4 +1,4 @@
-// Stand-in for Unity's Rigidbody2D: forces, gravity (Physics2D.gravity) and velocity integrated each fixed step (no collisions). Not the real engine.
+// Stand-in for Unity's Rigidbody2D: velocity, mass, constraints and forces of a dynamic body, simulated by World2D each fixed step. Not the real engine.
 using System;
 
 namespace UnityEngine
@@ -21,18 +21,6 @@ namespace UnityEngine
 		public void AddForce(Vector2 force, ForceMode2D mode)
 		{
 			velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
-		}
-
-		void FixedUpdate()
-		{
-			float dt = Time.fixedDeltaTime;
-			Vector2 v = velocity + Physics2D.gravity * gravityScale * dt;
-			if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0;
-			if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0;
-			if ((constraints & RigidbodyConstraints2D.FreezeRotation) != 0) angularVelocity = 0;
-			velocity = v;
-			transform.position += (Vector3)(v * dt);
-			if (angularVelocity != 0) transform.rotation = Quaternion.Euler(0, 0, angularVelocity * dt) * transform.rotation;
 		}
 	}
 }
