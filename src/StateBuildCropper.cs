@@ -608,6 +608,7 @@ public class StateBuildCropper : StateProcess
 
 				rawImage_sheet.transform.localRotation = Quaternion.identity;
 				rotating = 0;
+				UpdateCorner();
 			}
 		}
 	}

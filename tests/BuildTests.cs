@@ -7,8 +7,8 @@ using Xunit;
 public class BuildTests
 {
 	/// <summary>From the main menu, builds a LOCAL level from a drawing (the gallery's answer, a generated one by default) through
-	/// the build screens, names it, runs the set-up commands given, closes the set-up; returns the saved level.</summary>
-	public static PW_Level BuildLevel(GameSession g, string name, string picture = null, string setup = null)
+	/// the build screens (with the cropper commands given), names it, runs the set-up commands given, closes the set-up; returns the saved level.</summary>
+	public static PW_Level BuildLevel(GameSession g, string name, string picture = null, string setup = null, string cropper = null)
 	{
 		g.Run("click OnClickBuild");
 		if (g.State is StateMainMenu && !PlayerPrefs.HasKey(FLOW.CREATE.ToString())) g.Run("click OnClickSkipTutorial\nclick OnClickBuild");
@@ -16,7 +16,7 @@ public class BuildTests
 		while (g.State is StateBuildSlides) g.Run("click OnClickNext");
 		if (g.State is StateListLevelsLocal) g.Run("click OnClickAddLevel\nclick OnClickOK");
 		Assert.IsType<StateBuildSelectSource>(g.State);
-		g.Run("click OnClickGalery\npick " + (picture ?? g.Drawing(name)) + "\nclick OnClickCrop");
+		g.Run("click OnClickGalery\npick " + (picture ?? g.Drawing(name)) + "\n" + cropper + "\nclick OnClickCrop");
 		g.Until(() => g.State is StateBuildCompute c && c.buttonsList.activeSelf);
 		g.Run("click OnClickGO");
 		g.Until(() => g.State is StateBuildSetup);
@@ -42,6 +42,16 @@ public class BuildTests
 		level = Data.instance.LoadListLevels(LIST_LEVEL_TYPE.LOCAL).FindLevel(id);
 		Assert.Equal(PW_Level.STATUS.LOCAL, level.status);
 		Assert.Equal(LEVEL_MODE.MARIO_LEAVE_SHEET, level.config.mode);
+		Assert.True(level.LoadData());
+		Assert.Equal("BLUE,RED,GREEN,BLACK", Kinds(level.GetFirstPage().pageData));
+	}
+
+	[Fact]
+	public void AQuarterTurnBeforeTheCropKeepsTheShapes()
+	{
+		using GameSession g = new GameSession();
+		g.Start();
+		PW_Level level = BuildLevel(g, "Turned", cropper: "click Rotate true\nrun 1");
 		Assert.True(level.LoadData());
 		Assert.Equal("BLUE,RED,GREEN,BLACK", Kinds(level.GetFirstPage().pageData));
 	}
