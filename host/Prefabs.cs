@@ -34,6 +34,7 @@ public static class Prefabs
 
 		States(s);
 		Store(s);
+		UnlockDialog(s);
 		BuildFromPhoto(s);
 		HelpVideo(s);
 		PushBanner(s);
@@ -277,6 +278,18 @@ public static class Prefabs
 		title = Txt(g, "Title");
 		price = Txt(g, "Price");
 		return Wire(g, flow, "OnClick_Purchase", d);
+	}
+
+	/// <summary>The unlock dialog (inactive): its price, its unlock button (GameFlowService.BuyDialog_OK) and its No button closing it, each with its text.</summary>
+	static void UnlockDialog(Scene s)
+	{
+		GameFlowService flow = s.Get<GameFlowService>();
+		GameObject dialog = flow.unlock_dialog = Off(C(s.canvas, "UnlockDialog"));
+		flow.unlock_price = Txt(dialog, "Price");
+		flow.unlock_buttonText = Txt(Wire(C(dialog, "Unlock", typeof(Image)), flow, "BuyDialog_OK"), "Text");
+		GameObject no = C(dialog, "UnlockNo", typeof(Image), typeof(Button));
+		no.GetComponent<Button>().onClick.AddListener(() => dialog.SetActive(false));
+		flow.unlock_buttonNo = Txt(no, "Text");
 	}
 
 	// ---- states ----
