@@ -61,6 +61,7 @@ public class Scene
 		foreach (Type t in services) s.scripts.AddComponent(t);
 		GoogleCloudInterface.instance = s.scripts.GetComponent<GoogleCloudInterface>();
 		s.scripts.GetComponent<GoogleCloudInterface>().serverUrl = serverUrl;
+		typeof(UnityAdsInterface).GetField("androidGameId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(s.scripts.GetComponent<UnityAdsInterface>(), "0000000");
 
 		s.canvas = Child(null, "Canvas", typeof(Canvas));
 		s.process = Child(s.canvas, "Process", typeof(Process));
