@@ -53,7 +53,7 @@ namespace UnityEngine
 				if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0;
 				if ((rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0;
 				e.body.FixedRotation = (rb.constraints & RigidbodyConstraints2D.FreezeRotation) != 0;
-				if (Math.Abs(e.body.Mass - rb.mass) > 1e-6f && rb.mass > 0) e.body.Mass = rb.mass;
+				if (e.body.Mass != rb.mass && rb.mass > 0) e.body.Mass = rb.mass;	// fixtures added reset it from their area
 				e.body.LinearVelocity = new AVector2(v.x / Scale, v.y / Scale);
 				e.body.AngularVelocity = e.body.FixedRotation ? 0 : rb.angularVelocity * Mathf.Deg2Rad;
 			}
@@ -101,15 +101,12 @@ namespace UnityEngine
 					e.body.SetTransform(new AVector2(p.x / Scale, p.y / Scale), angle);
 					e.position = p; e.angle = angle;
 				}
-				bool changed = false;
 				foreach (Collider2D c in e.parts.Keys.Where(c => !kv.Value.Contains(c)).ToList())
 				{
 					foreach (Fixture f in e.parts[c].fixtures) e.body.Remove(f);
 					e.parts.Remove(c);
-					changed = true;
 				}
-				foreach (Collider2D c in kv.Value) changed |= Fixtures(e, c);
-				if (changed && e.rb != null && e.rb.mass > 0) e.body.Mass = e.rb.mass;
+				foreach (Collider2D c in kv.Value) Fixtures(e, c);
 			}
 		}
 
@@ -117,7 +114,7 @@ namespace UnityEngine
 		static float Angle(Transform t) { Vector3 r = t.rotation * Vector3.right; return Mathf.Atan2(r.y, r.x); }
 
 		// (re)builds the fixtures of a collider when its shape or its place on the body changed
-		static bool Fixtures(Entry e, Collider2D c)
+		static void Fixtures(Entry e, Collider2D c)
 		{
 			// the collider's local plane in the body's frame: x axis, y axis, origin
 			Matrix4x4 m = c.transform.localToWorldMatrix;
@@ -137,10 +134,10 @@ namespace UnityEngine
 				case BoxCollider2D box: signature = new[] { ax.x, ax.y, ay.x, ay.y, o.x, o.y, c.offset.x, c.offset.y, box.size.x, box.size.y, 1 }; break;
 				case PolygonCollider2D poly: points = poly.points; signature = new[] { ax.x, ax.y, ay.x, ay.y, o.x, o.y, c.offset.x, c.offset.y, 2 }; break;
 				case EdgeCollider2D edge: points = edge.points; signature = new[] { ax.x, ax.y, ay.x, ay.y, o.x, o.y, c.offset.x, c.offset.y, 3 }; break;
-				default: return false;
+				default: return;
 			}
 			signature = signature.Append(c.isTrigger ? 1 : 0).ToArray();
-			if (e.parts.TryGetValue(c, out Part part) && part.points == points && Same(part.signature, signature)) return false;
+			if (e.parts.TryGetValue(c, out Part part) && part.points == points && Same(part.signature, signature)) return;
 
 			if (part != null) foreach (Fixture f in part.fixtures) e.body.Remove(f);
 			part = e.parts[c] = new Part { signature = signature, points = points };
@@ -165,7 +162,6 @@ namespace UnityEngine
 					break;
 			}
 			foreach (Fixture f in part.fixtures) { f.Tag = c; f.Friction = Friction; f.IsSensor = c.isTrigger; }
-			return true;
 		}
 
 		static bool Same(float[] a, float[] b) => a.Length == b.Length && a.Zip(b, (x, y) => Math.Abs(x - y) <= 1e-4f * (1 + Math.Abs(x))).All(s => s);
