@@ -26,8 +26,8 @@ public class AdventureTests
 		g.Run("run 0.5\nkey Horizontal+ 40");
 		Assert.Equal(21f, PlayerControl.instance.transform.position.y, 0);
 		Assert.InRange(PlayerControl.instance.transform.position.x, 330f, 340f);
-		// back, then a run and a jump onto the green, which throws the player higher than a jump goes, over it and off the sheet: the victory of ESCAPE
-		g.Run("key Horizontal- 15\nrun 0.3\nkey Horizontal+ 6\nkey Horizontal+,Jump 10");
+		// back, then a jump that drifts onto the green, which throws the player higher than a jump goes, over it and off the sheet: the victory of ESCAPE
+		g.Run("key Horizontal- 15\nrun 1\nkey Jump 6\nkey Horizontal+,Jump 10");
 		Input.SetHeld("Horizontal+", true);
 		g.Until(() => body.position.y > 65f, 30);
 		g.Until(() => g.State is StateVictory);

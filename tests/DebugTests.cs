@@ -68,6 +68,7 @@ public class DebugTests
 		// No downloaded level yet: nothing to compute. A campaign level's page picture is computed, not its backscreen.
 		g.Run("gui Compute CLOUD\nrun 0.2");
 		Assert.True(Idle());
+		g.Run("idle");
 		foreach (string f in Directory.GetFiles(Path.Combine(g.Data, "CAMPAIGN"), "*_0.png")) File.Delete(f);	// the shipped campaign's pages cached meanwhile
 		string page = Picture(g, "CAMPAIGN/c1_0.png");
 		Picture(g, "CAMPAIGN/c1_0bs.png");
