@@ -484,6 +484,9 @@ public class PW_Shape
 				gameObject.AddComponent<MeshCollider>().sharedMesh = mesh;
 				break;
 		}
+		// No 2D contact before ActivatePhysics hands the level
+		Collider2D collider2D = gameObject.GetComponent<Collider2D>();
+		if (collider2D != null) collider2D.enabled = false;
 
 		ShapeAction shapeAction = gameObject.AddComponent<ShapeAction>();
 		shapeAction.shape = this;
@@ -511,6 +514,8 @@ public class PW_Shape
 		if (shapeAction == null) return;
 		shapeAction.level = level;
 		shapeAction.enabled = true;
+		Collider2D collider2D = gameObject.GetComponent<Collider2D>();
+		if (collider2D != null) collider2D.enabled = true;
 	}
 
 	public void Clear()

@@ -131,11 +131,20 @@ public class AdventureTests
 		GameFlowService.instance.SetProgress(2, 1);
 		PW_Level level = Stage("S02E01");
 		Assert.Equal(LEVEL_MODE.MARIO_KILL_ALL_BLUE, level.config.mode);
+		// the start moved down into the red (its top at 37.6): the player touches it from the first step, the injury at once, the level starts again
+		Vector2Serializer start = level.startPosition;
+		level.startPosition = new Vector2Serializer(start.x, 40f);
 		Process.SetState(typeof(StateLoadLevel), level);
 		g.Until(() => g.State is StatePlayLevel && level.IsMeshesLoaded() && PlayerControl.instance != null);
-		// the player starts above the red: landing on it is the injury, the level starts again
 		PlayerControl player = PlayerControl.instance;
 		int tries = StatePlayLevel.retryCount;
+		g.Run("run 0.1");
+		Assert.True(player.dead);
+		level.startPosition = start;
+		g.Until(() => StatePlayLevel.retryCount > tries && PlayerControl.instance != null && PlayerControl.instance != player);
+		// the player starts above the red: landing on it is the injury, the level starts again
+		player = PlayerControl.instance;
+		tries = StatePlayLevel.retryCount;
 		g.Until(() => player.dead);
 		g.Until(() => StatePlayLevel.retryCount > tries && PlayerControl.instance != null && PlayerControl.instance != player);
 
