@@ -35,6 +35,7 @@ public static class Prefabs
 		States(s);
 		Store(s);
 		UnlockDialog(s);
+		UnlockAutoDialog(s);
 		BuildFromPhoto(s);
 		HelpVideo(s);
 		PushBanner(s);
@@ -293,6 +294,21 @@ public static class Prefabs
 		flow.unlock_buttonNo = Txt(no, "Text");
 	}
 
+	/// <summary>The season dialog (inactive): title, description, its skip button (StateMainMenu.OnClickSkipTutorial) and its OK button (on to the adventure), each closing it.</summary>
+	static void UnlockAutoDialog(Scene s)
+	{
+		GameFlowService flow = s.Get<GameFlowService>();
+		StateMainMenu menu = State<StateMainMenu>(s);
+		GameObject dialog = flow.unlockAuto_dialog = Off(C(s.canvas, "UnlockAutoDialog"));
+		flow.unlockAuto_title = Txt(dialog, "unlockAuto_title");
+		flow.unlockAuto_desc = Txt(dialog, "unlockAuto_desc");
+		flow.unlockAuto_skip = Wire(C(dialog, "unlockAuto_skip", typeof(Image)), menu, "OnClickSkipTutorial");
+		flow.text_unlockAuto_skip = Txt(flow.unlockAuto_skip, "Text");
+		GameObject ok = Wire(C(dialog, "unlockAuto_OK", typeof(Image)), menu, "OnClickSkipTutorialOK");
+		foreach (GameObject button in new[] { flow.unlockAuto_skip, ok })
+			button.GetComponent<Button>().onClick.AddListener(() => dialog.SetActive(false));
+	}
+
 	// ---- states ----
 
 	static T State<T>(Scene s) where T : StateProcess => (T)s.states[typeof(T)];
@@ -309,16 +325,22 @@ public static class Prefabs
 		setup.drawerBack = Drawer(setup.gameObject, "drawerBack", 200);
 
 		// Crop corners (even indexes) at the corners of the 1024x768 sheet, midpoints between them; the index follows the name's first four characters.
+		// The sheet and its dots lie in a frame centred where the GUI camera looks.
 		StateBuildCropper cropper = State<StateBuildCropper>(s);
+		GameObject cropFrame = C(cropper.gameObject, "SheetFrame");
+		cropFrame.transform.localPosition = (Vector2)s.cameraGUI.transform.position;
+		cropper.rawImage_sheet = C(cropFrame, "rawImage_sheet", typeof(RawImage)).GetComponent<RawImage>();
 		Vector2[] corners = { new Vector2(-512, 384), new Vector2(512, 384), new Vector2(512, -384), new Vector2(-512, -384) };
 		cropper.dots = Enumerable.Range(0, 8).Select(i =>
 		{
-			RectTransform r = (RectTransform)C(cropper.gameObject, "Dot_" + i, typeof(Image)).transform;
+			RectTransform r = (RectTransform)C(cropFrame, "Dot_" + i, typeof(Image)).transform;
 			r.anchoredPosition = i % 2 == 0 ? corners[i / 2] : (corners[i / 2] + corners[(i / 2 + 1) % 4]) / 2;
 			return r;
 		}).ToArray();
 
 		StateListLevelsLocal local = State<StateListLevelsLocal>(s);
+		local.textAreYouSure = Txt(local.areYouSurePrefab = C(local.gameObject, "areYouSurePrefab"), "textAreYouSure");
+		local.text_RejectReason = Txt(local.gameObject_dialogRejectReason = Off(C(local.gameObject, "gameObject_dialogRejectReason")), "text_RejectReason");
 		local.crewPanel_GameObject = LocalCell();
 		local.spriteIcon = new Sprite[(int)LEVEL_MODE.NONE];
 		local.spriteDeleteIcon = new Sprite[2];
