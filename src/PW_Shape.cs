@@ -484,7 +484,7 @@ public class PW_Shape
 				gameObject.AddComponent<MeshCollider>().sharedMesh = mesh;
 				break;
 		}
-		// No 2D contact before ActivatePhysics hands the level
+		// Pas de contact 2D avant qu'ActivatePhysics donne le niveau
 		Collider2D collider2D = gameObject.GetComponent<Collider2D>();
 		if (collider2D != null) collider2D.enabled = false;
 
@@ -505,7 +505,7 @@ public class PW_Shape
 	}
 
 	/// <summary>
-	/// En jeu : la forme réagit aux contacts et joue son action
+	/// En jeu : la forme reçoit le niveau, réagit aux contacts et joue son action
 	/// </summary>
 	public void ActivatePhysics(PW_Level level)
 	{
