@@ -131,7 +131,7 @@ public class Access_ChoosePlayer : MonoBehaviour {
                 // Create Prefab
                 GameObject choice = Instantiate(prefabChoosePlayer, dialog_choosePlayer);
                 // Set position
-                if (current_width == width)
+                if (current_width > 0 && current_width % width == 0)
                 {
                     current_years++;
                 }
@@ -184,6 +184,7 @@ public class Access_ChoosePlayer : MonoBehaviour {
 
             Destroy(player.gameObject);
             player = null;
+            time_startDisplace = -1f;
         }
         else
         {
@@ -197,6 +198,7 @@ public class Access_ChoosePlayer : MonoBehaviour {
     {
         Destroy(player.gameObject);
         player = null;
+        time_startDisplace = -1f;
         this.gameObject.SetActive(false);
         Game.instance.mainCameraGUI.cullingMask = 32;
         Game.instance.gameData.Save();
@@ -244,9 +246,9 @@ public class Access_ChoosePlayer : MonoBehaviour {
                     {
                         access_ButtonSkin.Reset();
                     }
-                    PlayerPrefs.DeleteKey(Unlocking.GetUnlockNameFull(this.player.playerControlMario.type));
                     if (this.player!=null)
                     {
+                        PlayerPrefs.DeleteKey(Unlocking.GetUnlockNameFull(this.player.playerControlMario.type));
                         GameFlowService.instance.SetPlayerScore(this.player.playerControlMario.type, 0f);
                         if(this.player.playerControlMario.playerPower != POWER_TYPE.NONE)
                         {
@@ -269,10 +271,13 @@ public class Access_ChoosePlayer : MonoBehaviour {
                     for (PLAYER_TYPE playerType = PLAYER_TYPE.STICKMAN; playerType < PLAYER_TYPE.COUNT; playerType++)
                     {
                         PlayerControlMario playerControl = PlayerInterface.instance.FindPlayer(playerType);
-                        foreach(Skin s in playerControl.skins)
+                        if (playerControl != null)
                         {
-                            s.Reset();
-                            s.Apply(0);
+                            foreach(Skin s in playerControl.skins)
+                            {
+                                s.Reset();
+                                s.Apply(0);
+                            }
                         }
                         
                         GameFlowService.instance.Relock(playerType);
@@ -290,6 +295,10 @@ public class Access_ChoosePlayer : MonoBehaviour {
                 for (PLAYER_TYPE playerType = PLAYER_TYPE.STICKMAN; playerType < PLAYER_TYPE.COUNT; playerType++)
                 {
                     PlayerControlMario playerControl = PlayerInterface.instance.FindPlayer(playerType);
+                    if (playerControl == null)
+                    {
+                        continue;
+                    }
                     foreach (Skin s in playerControl.skins)
                     {
                         for (int i = 1; i < s.sets.Length; i++)

@@ -128,7 +128,9 @@ public class CameraZoom : MonoBehaviour
 			// FPS mode puts the camera 20 units out, 1.5 units behind the player's facing side,
 			// and turns it 65 degrees toward the facing direction.
 			position.z = -20;
-			position.x -= PlayerControl.instance.transform.localScale.x * 1.5f;
+			if (PlayerControl.instance != null) {
+				position.x -= PlayerControl.instance.transform.localScale.x * 1.5f;
+			}
 			if (PlayerControl.instance != null && PlayerControl.instance.transform.localScale.x > 0) {
 				quaternion = Quaternion.Euler(0,65,0);
 			} else {

@@ -38,7 +38,7 @@ public class GameData
 
     public void Load()
     {
-        orthographicCamera = (PlayerPrefs.GetInt("orthographicCamera", 1) != 0);
+        orthographicCamera = (PlayerPrefs.GetInt("orthographicCamera", 0) != 0);
         
         user.Load();
         followCamera = (PlayerPrefs.GetInt("followCamera", 1) != 0);

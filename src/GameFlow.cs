@@ -110,7 +110,7 @@ public class GameFlow
                         if (pType != PLAYER_TYPE.INVALID)
                         {
                             float value;
-                            if (float.TryParse(s[1], out value))
+                            if (float.TryParse(s[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
                             {
                                 players[(int)pType] = value;
                             }
@@ -193,7 +193,7 @@ public class GameFlow
         {
             if (players[(int)pType] > 0)
             {
-                o += "," + pType.ToString() + ":" + players[(int)pType];
+                o += "," + pType.ToString() + ":" + players[(int)pType].ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 

@@ -164,6 +164,7 @@ public class GameFlowService : MonoBehaviour
 
     public void ShowStats(int diamondsToShow = -1)
     {
+        bool refreshRank = diamondsToShow < 0;
         if (diamondsToShow == -1)
         {
             diamondsToShow = gameFlow.diamonds;
@@ -189,7 +190,7 @@ public class GameFlowService : MonoBehaviour
         }
 
         textDiamonds.text = diamondsToShow.ToString();
-        if (diamondsToShow < 0)
+        if (refreshRank)
         {
             RefreshRank();
         }

@@ -186,7 +186,7 @@ public class GoogleAnalytics : MonoBehaviour
 			}
 			if (value != -33333.0)
 			{
-				text = "&ev=" + value;
+				text = "&ev=" + value.ToString(CultureInfo.InvariantCulture);
 			}
 			string url = "https://www.google-analytics.com/collect?v=1" + instance.culture + "&t=event" + instance.screenRes + instance.appName + "&a=448166238&tid=UA-XXXXXXX-X" + instance.installer + instance.bundleID + instance.clientID + "&_u=.sB" + instance.appVersion + "&_v=ma1b3" + titleCat + titleAction + label + text;
 			instance.Enqueue(url);
@@ -199,7 +199,7 @@ public class GoogleAnalytics : MonoBehaviour
 		{
 			transactionID = "&ti=" + WWW.EscapeURL(transactionID);
 			string text = "&t=transaction";
-			string text2 = "&tr=" + revenue;
+			string text2 = "&tr=" + revenue.ToString(CultureInfo.InvariantCulture);
 			string text3 = "&cu=" + currency;
 			string text4 = "&pa=purchase";
 			productID = "&pr1id=" + productID;

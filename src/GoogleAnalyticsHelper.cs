@@ -74,7 +74,7 @@ public sealed class GoogleAnalyticsHelper : MonoBehaviour {
 		                                + "utmcmd"   + equal + "(none)"   + semicolon;
 		
 		
-	    string utmz						= random + "." + time + "2.2.2." + utmcsr;
+	    string utmz						= random + "." + time + ".2.2.2." + utmcsr;
 		
 		// An empty page falls back to the loaded scene's name, so LogPage("") reports the current
 		// level.
@@ -95,7 +95,7 @@ public sealed class GoogleAnalyticsHelper : MonoBehaviour {
 		requestParams.Add( "utmdt"       , WWW.EscapeURL(page) );
 		requestParams.Add( "utmhid"      , rand.ToString() );
 		requestParams.Add( "utmr"        , "-");
-		requestParams.Add( "utmp"        , page);
+		requestParams.Add( "utmp"        , WWW.EscapeURL(page));
 		requestParams.Add( "utmac"       , accountid );
 		requestParams.Add( "utmcc"       , "__utma" + equal + utmcc + "__utmz" + equal + utmz );
 		

@@ -45,6 +45,9 @@ public class NativeInterface : MonoBehaviour
 
         SetCallbackObject("~Scripts");
 
+        if (CheckJNIInit() == false)
+            return;
+
         AndroidJavaObject external = _activityObject.Call<AndroidJavaObject>("getContentResolver");
 
         if (external == null)

@@ -484,6 +484,10 @@ public class PW_Level
 			thumb = new Texture2D (4, 4);
 			var thumbData = new WWW (thumb_url);
 			yield return thumbData;
+			if (thumbData.error != null) {
+				thumb = null;
+				yield break;
+			}
 			thumb.LoadImage (thumbData.bytes);
 			SaveThumb ();
 			if (rawImage != null) {
@@ -548,7 +552,9 @@ public class PW_Level
 				}
 				return ret;
 			} else {
-				EraseLocalFile ();
+				if (File.Exists (GetFileName (FILETYPE.THUMBNAIL, 0))) {
+					File.Delete (GetFileName (FILETYPE.THUMBNAIL, 0));
+				}
 				return false;
 			}
 		}

@@ -469,6 +469,7 @@ public class PW_LevelProcessing
             newWp += pw[i];
         }
         newWp /= pw.Count;
+        c = new PW_Color(c);
         c.X = newWp.x;
         c.Y = newWp.y;
         c.Z = newWp.z;
@@ -522,6 +523,7 @@ public class PW_LevelProcessing
 
         newWp /= pw.Count;
 
+        c = new PW_Color(c);
         c.X = newWp.x;
         c.Y = newWp.y;
         c.Z = newWp.z;
@@ -1008,7 +1010,7 @@ public class PW_LevelProcessing
             {
                 Point2D pt = s.GetPointNearCenter();
 
-                while ((pt.x += 1f) < 511f && pt.x < width)
+                while ((pt.x += 1f) < width)
                 {
                     if (background[(int)pt.x, (int)pt.y].shape == inclusionShape)
                     {
@@ -1096,7 +1098,7 @@ public class PW_LevelProcessing
         background[(int)position.x, (int)position.y].shape = shape;
         shape.AddPoint(new Point2D(position));
 
-        PW_Color sum_c = background[(int)position.x, (int)position.y].color;
+        PW_Color sum_c = new PW_Color(background[(int)position.x, (int)position.y].color);
         PW_Color pos_c = new PW_Color(sum_c);
 
         Color bufferColor = shape.GetColor();
@@ -1299,7 +1301,7 @@ public class PW_LevelProcessing
         s += " " + PW_Shape.SHAPE_TYPE.BLACK + "=" + nb[(int)PW_Shape.SHAPE_TYPE.BLACK] + "\n";
         s += " " + PW_Shape.SHAPE_TYPE.BLUE + "=" + nb[(int)PW_Shape.SHAPE_TYPE.BLUE] + "\n";
         s += " " + PW_Shape.SHAPE_TYPE.GREEN + "=" + nb[(int)PW_Shape.SHAPE_TYPE.GREEN] + "\n";
-        s += " " + PW_Shape.SHAPE_TYPE.BLUE + "=" + nb[(int)PW_Shape.SHAPE_TYPE.BLUE] + "\n";
+        s += " " + PW_Shape.SHAPE_TYPE.RED + "=" + nb[(int)PW_Shape.SHAPE_TYPE.RED] + "\n";
         s += " " + PW_Shape.SHAPE_TYPE.INVALID + "=" + nb[(int)PW_Shape.SHAPE_TYPE.INVALID] + "\n";
 
         return s;

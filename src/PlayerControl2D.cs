@@ -61,9 +61,14 @@ public class PlayerControl2D : PlayerControl
 
     }
 
-    void Update()
+    public override void Update()
     {
+        base.Update();
         _rigidbody2D = GetComponent<Rigidbody2D>();
+        if (_rigidbody2D == null) // dead: no more body to push
+        {
+            return;
+        }
         if (InputInterface.Clic(rightRectInvert))
         {
             _rigidbody2D.AddForce(Vector3.right * 90 * level.zoom);

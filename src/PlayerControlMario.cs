@@ -501,7 +501,7 @@ public class PlayerControlMario : PlayerControl
 		// Keep Speed safe
 		if(rb.velocity.sqrMagnitude > 30000f * level.zoom)
 		{
-			rb.velocity *= (30000f * level.zoom / rb.velocity.sqrMagnitude);
+			rb.velocity *= Mathf.Sqrt(30000f * level.zoom / rb.velocity.sqrMagnitude);
 		}
 	}
 
@@ -760,7 +760,7 @@ public class PlayerControlMario : PlayerControl
 				fireball.transform.position = this.transform.position;
 				fireball.transform.rotation = Quaternion.Euler(0f, this.transform.localScale.x > 0 ? 0 : 180f, 0f);
 				fireball.transform.localScale = this.transform.localScale;
-				Destroy(fireball, 10f);
+				Destroy(fireball.gameObject, 10f);
 			}
 			break;
 			case POWER_TYPE.FIRE_RED:
@@ -779,7 +779,7 @@ public class PlayerControlMario : PlayerControl
 				fireball.transform.position = this.transform.position;
 				fireball.transform.rotation = Quaternion.Euler(0f, this.transform.localScale.x > 0 ? 0 : 180f, 0f);
 				fireball.transform.localScale = this.transform.localScale;
-				Destroy(fireball, 10f);
+				Destroy(fireball.gameObject, 10f);
 			}
 			break;
 		}

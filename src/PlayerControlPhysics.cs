@@ -28,7 +28,7 @@ public class PlayerControlPhysics : PlayerControl
 
 	private Vector2 acceleration = Vector2.zero;
 
-	void OnCollisionEnter(Collision collision)
+	void OnCollisionEnter2D(Collision2D collision)
 	{
 		// Nearest point check
 		ShapeAction shapeAction = (ShapeAction) collision.gameObject.GetComponent (typeof(ShapeAction));
@@ -44,9 +44,9 @@ public class PlayerControlPhysics : PlayerControl
 	public override void Restart()
 	{
 		base.Restart();
-		if(GetComponent<Rigidbody>() != null)
+		if(GetComponent<Rigidbody2D>() != null)
 		{
-			GetComponent<Rigidbody>().velocity = Vector3.zero;
+			GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 		}
 	}
 	
@@ -82,8 +82,9 @@ public class PlayerControlPhysics : PlayerControl
 		}
 	}
 
-	void Update()
+	public override void Update()
 	{
+		base.Update();
 		if(dead)
 		{
 			MeshRenderer mesh = GetComponentInChildren<MeshRenderer>();

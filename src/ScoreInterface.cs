@@ -1,7 +1,7 @@
 /*
- * Queues the ids of won levels and, in Update, handles at most one regular win per frame by
- * incrementing a PlayerPrefs counter keyed by the id plus "w". The first win of a level also calls
- * WinByDay, and IsWin checks only whether that key exists.
+ * Queues the ids of won levels and, in Update, handles at most one win per frame by incrementing a
+ * PlayerPrefs counter keyed by the id plus "w". The first regular win of a level also calls
+ * WinByDay (a campaign win is only counted), and IsWin checks only whether that key exists.
  */
 using System;
 using System.Collections.Generic;
@@ -68,6 +68,11 @@ public class ScoreInterface : MonoBehaviour
                 GameFlowService.instance.WinByDay();
             }
 
+        }
+        else if (addCampaignWinList.Count > 0)
+        {
+            String levelID = addCampaignWinList.Dequeue() + "w";
+            PlayerPrefs.SetInt(levelID, PlayerPrefs.GetInt(levelID, 0) + 1);
         }
     }
 

@@ -11,7 +11,7 @@ public class Serializer
     {
         try
         {
-            Stream s = File.Open(filename, FileMode.Create);
+            using Stream s = File.Open(filename, FileMode.Create);
             BinaryFormatter b = new BinaryFormatter();
             b.Serialize(s, obj);
             s.Close();

@@ -173,6 +173,8 @@ public class StateBuildCompute : StateProcess {
 			}
 		}
 
+		if (currentTexture != null)
+			Destroy(currentTexture);
 		currentTexture = new Texture2D(width, height);
 		currentTexture.SetPixels(colors);
 		currentTexture.Apply();

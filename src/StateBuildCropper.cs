@@ -102,7 +102,7 @@ public class StateBuildCropper : StateProcess
 		if(!string.IsNullOrEmpty(scenario.filename))
 		{
 			if(debug) Debug.Log("Receiving "+scenario.filename);
-			byte[] png_data = File.ReadAllBytes(scenario.filename);
+			byte[] png_data = File.Exists(scenario.filename) ? File.ReadAllBytes(scenario.filename) : null;
 			if(png_data==null)
 			{
 				Debug.LogError("Cannot load file: "+scenario.filename);
@@ -512,7 +512,9 @@ public class StateBuildCropper : StateProcess
 		texture2D.SetPixels32 (pix);  
 		texture2D.Apply ();
 
+		Texture2D fullTexture = texture2D;
 		texture2D =TextureScale2.ResizeTexture(texture2D,TextureScale2.ImageFilterMode.Average,CROPPER_SIZE,CROPPER_SIZE);
+		Destroy(fullTexture);
 
 		scenario.filename = Path.ChangeExtension(scenario.filename, null)+"_crop.png";
 

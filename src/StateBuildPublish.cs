@@ -27,6 +27,7 @@ public class StateBuildPublish : StateProcess
     public GameObject go_Bandeau;
 
     private PW_Level level;
+    private bool shareDialogShown;
     // Use this for initialization
     public override void Init()
     {
@@ -46,6 +47,7 @@ public class StateBuildPublish : StateProcess
         gameObject_publishDialog.SetActive(false);
         gameObject_shareDialog.SetActive(false);
         gameObject_greyed.SetActive(false);
+        shareDialogShown = false;
         go_Bandeau.transform.localScale = Vector3.one;
         iTween.ScaleFrom(go_Bandeau, Vector3.up, 1f);
         text_Share.text = Local.Get("Share with my buddy");
@@ -93,8 +95,9 @@ public class StateBuildPublish : StateProcess
                 button_publish.SetActive(false);
                 tips_needFinished.SetActive(false);
                 iconLoading.gameObject.SetActive(false);
-                if (GameFlowService.instance.IsUnlocked(FLOW.SILVER_VERSION))
+                if (GameFlowService.instance.IsUnlocked(FLOW.SILVER_VERSION) && !shareDialogShown)
                 {
+                    shareDialogShown = true;
                     gameObject_shareDialog.SetActive(true);
                     gameObject_greyed.SetActive(true);
                 }

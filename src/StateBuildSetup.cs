@@ -190,7 +190,10 @@ public class StateBuildSetup : StateProcess
 			foreach( RectTransform rect in gameObjects_exclude )
 			{
 				if( rect == null)
+				{
+					i++;
 					continue;
+				}
 				gameObjects_excludeRect[i++] = GetScreenRect(rect);
 			}
 		}
@@ -451,7 +454,7 @@ public class StateBuildSetup : StateProcess
 		bool excludeMouse = true;
 		for(int i = 0; i < gameObjects_excludeRect.Length; i++)
 		{	
-			if(gameObjects_exclude[i].gameObject.activeInHierarchy && gameObjects_excludeRect[i].Contains( InputInterface.position() ))
+			if(gameObjects_exclude[i] != null && gameObjects_exclude[i].gameObject.activeInHierarchy && gameObjects_excludeRect[i].Contains( InputInterface.position() ))
 				excludeMouse = false;
 		}
 		if(excludeMouse)
@@ -1415,6 +1418,7 @@ public class StateBuildSetup : StateProcess
 		if(dialogFunction == DIALOG_FUNCTION.COLOR_PICKER)
 		{
 			colorPickerGameObject.SetActive(false);
+			dialogFunction = DIALOG_FUNCTION.NORMAL;
 			return;
 		}
 		if(onLevel)

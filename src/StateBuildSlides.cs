@@ -91,7 +91,7 @@ public class StateBuildSlides : StateProcess
 
 	public void OnClickNext()
 	{
-		AudioInterface.PlayAudio(AUDIO_TYPE.AUDIO_05_MENU_BACKWARD);
+		AudioInterface.PlayAudio(AUDIO_TYPE.AUDIO_06_MENU_FORWARD);
 
 		page++;
 		if (page == Slides.Length)
@@ -111,7 +111,7 @@ public class StateBuildSlides : StateProcess
 
 	public void OnClickPrevious()
 	{
-		AudioInterface.PlayAudio(AUDIO_TYPE.AUDIO_06_MENU_FORWARD);
+		AudioInterface.PlayAudio(AUDIO_TYPE.AUDIO_05_MENU_BACKWARD);
 
 		page--;
 		if (page < 0)

@@ -82,6 +82,7 @@ public class StateBuildTakePicture : StateProcess
 	{
 		Texture2D captureTexture = GetTexture2D(webcamTexture.GetPixels32(), webcamTexture.width, webcamTexture.height, reverseScreen);
 		byte[] b = captureTexture.EncodeToPNG();
+		Destroy(captureTexture);
 		scenario.filename = Game.instance.path + "photo" + UnityEngine.Random.Range(0, 10000).ToString() + ".png";
 		BinaryWriter bw = new BinaryWriter(new FileStream(scenario.filename, FileMode.Create));
 		bw.Write(b);

@@ -210,6 +210,9 @@ public class StateConfig : StateProcess
     {
         gameObject_paysScrollRect.SetActive(false);
         gameObject_scrollBar.SetActive(false);
+
+        if (NativeKeyboardManager.Keyboard != null)
+            NativeKeyboardManager.Keyboard.RemoveKeyboardHeightChangedListener(OnKeyboardHeightChanged);
     }
 
     public void Update()

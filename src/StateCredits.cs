@@ -87,9 +87,9 @@ public class StateCredits : StateProcess
 
         String mail = "message@pixelgame.example";
         String subject = "Draw Your Game";
-        String body = Game.instance.gameData.user.ID + " (" + SystemInfo.deviceModel + ")" + "%0A" + "Hi%2C%0D";
+        String body = Uri.EscapeDataString(Game.instance.gameData.user.ID + " (" + SystemInfo.deviceModel + ")") + "%0A" + "Hi%2C%0D";
 
-        Application.OpenURL("mailto:" + mail + "?subject=" + subject + "&body=" + body);
+        Application.OpenURL("mailto:" + mail + "?subject=" + Uri.EscapeDataString(subject) + "&body=" + body);
     }
 
     public void OnClickWebsite()

@@ -95,9 +95,9 @@ public class StateDetailLevel:StateProcess {
 		gameObject_ButtonShare.SetActive (level.status==PW_Level.STATUS.PUBLISHED || level.status==PW_Level.STATUS.UNTESTED);
 		text_Share.text = Local.Get ("Share with my buddy");
 
-		Refresh ();
-
 		level.myLike = Game.instance.gameData.user.favorites.Contains (level._id);
+
+		Refresh ();
 
 		go_Bandeau.transform.localScale = Vector3.one;
 		iTween.ScaleFrom (go_Bandeau, Vector3.up, 1f);
@@ -467,7 +467,7 @@ public class StateDetailLevel:StateProcess {
 
 		string email="contact@studio.example";
 		string subject = "DYG Report " + theme;
-		string body = Game.instance.gameData.user.ID + "%0AlevelID=" + level._id + "%0AlevelName=" + level.name + "%0D---%0D";
-		Application.OpenURL("mailto:" + email + "?subject=" + subject + "&body=" + body);
+		string body = Game.instance.gameData.user.ID + "%0AlevelID=" + level._id + "%0AlevelName=" + Uri.EscapeDataString(level.name) + "%0D---%0D";
+		Application.OpenURL("mailto:" + email + "?subject=" + Uri.EscapeDataString(subject) + "&body=" + body);
 	}
 }

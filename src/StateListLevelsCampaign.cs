@@ -85,7 +85,7 @@ public class StateListLevelsCampaign : StateProcess
         }
 
         pas = scrolling.transform.position.x;
-        if (scrolling.anchoredPosition.x < (pageSnap[1] * 9f + pageSnap[2]) / 10f && season < campaignListLevels.GetNumberOfLevels() / 4 - 1)
+        if (scrolling.anchoredPosition.x < (pageSnap[1] * 9f + pageSnap[2]) / 10f && campaignListLevels != null && season < campaignListLevels.GetNumberOfLevels() / 4 - 1)
         {
             currentScrollPage = 2;
         }
@@ -450,7 +450,7 @@ public class StateListLevelsCampaign : StateProcess
     public void OnClickNext()
     {
         AudioInterface.PlayAudio(AUDIO_TYPE.AUDIO_06_MENU_FORWARD);
-        if (season < campaignListLevels.FindLatestSeason())
+        if (campaignListLevels != null && season < campaignListLevels.FindLatestSeason())
         {
             season++;
 
@@ -505,7 +505,7 @@ public class StateListLevelsCampaign : StateProcess
                     var date1 = level.cacheLocal;
                     var date2 = DateTime.Now;
                     var diff = date2 - date1;
-                    if (diff.Minutes < FirebaseInterface.cache_delay)
+                    if (diff.TotalMinutes < FirebaseInterface.cache_delay)
                     {
                         GUI.Label(Game.MyRect(10, ORD -= 15, 500, 50), "Cache valid for " + (FirebaseInterface.cache_delay - 1 - diff.Minutes) + ":" + (59 - diff.Seconds).ToString("00") + " more => do not download", style);
                     }

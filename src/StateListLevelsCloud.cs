@@ -140,7 +140,7 @@ public class StateListLevelsCloud : StateProcess
         {
             int k = startLevel + i;
 
-            if (k >= 0 && k < cloudListLevels.GetNumberOfLevels() + 1)
+            if (k >= 0 && k < cloudListLevels.GetNumberOfLevels() + nbRandom)
             {
                 PW_Level L = null;
                 GameObject goCell = levelBox[i];
@@ -151,9 +151,9 @@ public class StateListLevelsCloud : StateProcess
                     if (progress != null)
                     {
                         // scale progress bar
-                        if (k != 0)
+                        if (k >= nbRandom)
                         {
-                            L = cloudListLevels.GetLevel(k - 1);
+                            L = cloudListLevels.GetLevel(k - nbRandom);
                             if (L.progress < 1f)
                             {
                                 progress.localScale = new Vector3(L.progress, 1, 1);
@@ -246,8 +246,8 @@ public class StateListLevelsCloud : StateProcess
             levelsType = LIST_LEVEL_TYPE.CLOUD_HARD;
 
         cloudListLevels = Data.instance.LoadListLevels(levelsType, false);
-        Refresh();
         page = 0;
+        Refresh();
         Game.instance.StartCoroutine(GoogleCloudInterface.instance.GetListLevelsCloud(levelsType, 0, false));
     }
 
@@ -738,8 +738,8 @@ public class StateListLevelsCloud : StateProcess
             levelsType = LIST_LEVEL_TYPE.CLOUD_TOP_HARD;
 
         cloudListLevels = Data.instance.LoadListLevels(levelsType, false);
-        Refresh();
         page = 0;
+        Refresh();
 
         dialog_BestOf.SetActive(false);
 

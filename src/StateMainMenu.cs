@@ -127,7 +127,7 @@ public class StateMainMenu : StateProcess {
 		if (Input.GetButtonDown ("Cancel")) {
 			OnClickClose();
 		}
-		if (Input.GetButton ("Submit")) {
+		if (Input.GetButtonDown ("Submit")) {
 			OnClickPlay ();
 		}
 
@@ -171,6 +171,7 @@ public class StateMainMenu : StateProcess {
 
 					text_invite.text = Local.Get ("Accept invitation of %s?", schemeInviteName);
 
+					schemeSecondCall = false;
 					Game.instance.StartCoroutine (GoogleCloudInterface.instance.GetLevelSearch (schemeInviteLevelID));
 					gameObject_MessageInvite.SetActive (true);
 				}
@@ -198,6 +199,8 @@ public class StateMainMenu : StateProcess {
 				schemeSecondCall = true;
 				schemeInviteLevelID = PW_Level.ToHex (schemeInviteLevelID);
 				Game.instance.StartCoroutine (GoogleCloudInterface.instance.GetLevelSearch (schemeInviteLevelID));
+			} else {
+				gameObject_MessageInvite.SetActive (false);
 			}
 		}
 	}

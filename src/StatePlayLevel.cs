@@ -539,7 +539,11 @@ public class StatePlayLevel : StateProcess
             {
                 collider.enabled = true;
             }
-            Bounds bounds = page.gameObject.GetComponent<Collider>().bounds;
+            else
+            {
+                continue;
+            }
+            Bounds bounds = collider.bounds;
 
             if (bounds.min.x < position.x && bounds.max.x > position.x && bounds.min.y < position.y && bounds.max.y > position.y)
             {

@@ -304,7 +304,6 @@ public class StateUnratedLevel : StateProcess
 	{
 		if (level != null)
 		{
-			listTestedLevels.Enqueue(level._id);
 			SetVote(PW_Level.DIFFICULTY.REJECTED);
 		}
 		gameObject_dialogRejectValidation.SetActive(false);

@@ -352,7 +352,7 @@ public class StateVictory : StateProcess
 			else
 			{
 				this.buttonNextWorld.SetActive(false);
-				this.buttonRandomWorld.SetActive(true);
+				this.buttonRandomWorld.SetActive(this.level.status == PW_Level.STATUS.PUBLISHED);
 			}
 		}
 	}
@@ -494,7 +494,7 @@ public class StateVictory : StateProcess
 		{
 			this.OnClickClose();
 		}
-		if (this.gameObject_backButton.activeInHierarchy && Input.GetButtonDown("Submit"))
+		if (this.gameObject_backButton.activeInHierarchy && this.level.status == PW_Level.STATUS.CAMPAIGN && Input.GetButtonDown("Submit"))
 		{
 			this.OnClickNext();
 		}
@@ -549,6 +549,10 @@ public class StateVictory : StateProcess
 		if (evt.success)
 		{
 			this.Refresh();
+		}
+		else
+		{
+			this.gameObject_heart.SetActive(true);
 		}
 	}
 

@@ -28,8 +28,8 @@ public class TextureScale2
         Color[] aSourceColor = pSource.GetPixels(0);
         Vector2 vSourceSize = new Vector2(pSource.width, pSource.height);
         
-        // The float sizes are truncated here and in the pixel count, so a width of 100.7 gives 100
-        // columns, while the per-pixel maths still divides by the untruncated value.
+        // The float sizes are truncated here, in the pixel count and in the row split, so a width of
+        // 100.7 gives 100 columns, while the centre maths still divides by the untruncated value.
         Texture2D result = new Texture2D((int)xWidth, (int)xHeight, TextureFormat.RGBA32, false);
         
         int xPixelCount   = (int)xWidth * (int)xHeight;
@@ -47,10 +47,10 @@ public class TextureScale2
 		for(i =0; i< xPixelCount; i++)
         {
             //*** Figure out x&y
-            float x = (float)i % xWidth;
+            float x = (float)(i % (int)xWidth);
             // For example, with a width of 128 and i = 300, x = 300 % 128 = 44 and y =
             // floor(300/128) = 2.
-            float y = Mathf.Floor((float)(i) / xWidth);
+            float y = Mathf.Floor((float)(i) / (int)xWidth);
  
             //*** Calculate Center
             vCenter.x = (x / xWidth) * vSourceSize.x;

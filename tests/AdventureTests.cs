@@ -12,7 +12,7 @@ public class AdventureTests
 	{
 		using GameSession g = new GameSession();
 		g.Start();
-		int diamonds = GameFlowService.instance.GetDiamonds();
+		int diamonds = GameFlowService.instance.GetDiamonds(), winsByDay = GameFlowService.instance.RemainingWinByDay();
 		g.Run("click OnClickPlay\nidle\npress Level0");
 		Assert.IsType<StateDetailLevel>(g.State);
 		PW_Level level = Stage("S01E01");
@@ -36,7 +36,10 @@ public class AdventureTests
 		Assert.Equal(3, PlayerPrefs.GetInt(level._id));
 		Assert.Equal(diamonds + Prices.GetLevelReward(3), GameFlowService.instance.GetDiamonds());
 
+		// the win is counted (the cell's check), without using up one of the day's rewarded wins
 		g.Run("run 1");
+		Assert.True(ScoreInterface.instance.IsWin(level));
+		Assert.Equal(winsByDay, GameFlowService.instance.RemainingWinByDay());
 		g.Start();
 		Assert.Equal("S01E02", GameFlowService.instance.GetUnlockedStage());
 		Assert.Equal(diamonds + Prices.GetLevelReward(3), GameFlowService.instance.GetDiamonds());

@@ -141,5 +141,17 @@ public class CharacterTests
 			g.Run("key Power 3\nrun 0.5");
 			Assert.Equal(x * f, alice.transform.localScale.x, 3);
 		}
+
+		// Unlocked, FIRE_BLUE shoots a ball; one that hits nothing is gone, object and all, after its ten seconds.
+		PLAYER_TYPE shooter = (PLAYER_TYPE)((int)POWER_TYPE.FIRE_BLUE + 1);
+		Flow.AddDiamonds(Prices.GetPrice(POWER_TYPE.FIRE_BLUE), "test");
+		Flow.OpenUnlockDialogPower(shooter);
+		Flow.BuyDialog_OK();
+		Object.Destroy(alice.gameObject);
+		Spawn(shooter);
+		g.Run("key Power 3");
+		Assert.Equal(1, PlayerControl.fireBalls.transform.childCount);
+		g.Run("run 10.5");
+		Assert.Equal(0, PlayerControl.fireBalls.transform.childCount);
 	}
 }

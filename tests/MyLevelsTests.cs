@@ -36,10 +36,15 @@ public class MyLevelsTests
 		Assert.Empty(Files(g, b));
 		Assert.Equal(3, Files(g, a).Length);
 
+		// a thumbnail too small to be a picture (a blank 4x4) is dropped alone: the level's page files stay
+		string dir = Path.Combine(g.Data, "LOCAL", a._id);
+		File.WriteAllBytes(dir + "s.png", new Texture2D(4, 4).EncodeToPNG());
 		g.Start();
 		screen = g.Run("click OnClickBuild\nidle\nscreen");
 		Assert.Contains("Button_Edit/Name] Alps", screen);
 		Assert.DoesNotContain("Bays", screen);
+		Assert.False(File.Exists(dir + "s.png"));
+		Assert.True(File.Exists(dir + "_0.dat") && File.Exists(dir + "_0.png"));
 	}
 
 	[Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -21,13 +22,22 @@ public class StartTests
 
 		GameFlowService.instance.AddDiamonds(40, "test");
 		GameFlowService.instance.SetProgress(2, 1);
-		GameFlowService.instance.Save(true);
+		GameFlowService.instance.SetPlayerScore(PLAYER_TYPE.STICKMAN, 0.25f);
+		// on a device whose numbers take a decimal comma
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+		try
+		{
+			GameFlowService.instance.Save(true);
 
-		g.Start();
-		g.Until(() => AuthenticateInterface.status == AuthenticateInterface.STATUS.AUTHENTICATED && GoogleCloudInterface.working == 0);
+			g.Start();
+			g.Until(() => AuthenticateInterface.status == AuthenticateInterface.STATUS.AUTHENTICATED && GoogleCloudInterface.working == 0);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 		Assert.Equal(1, Accounts(g));
 		Assert.Equal(40, GameFlowService.instance.GetDiamonds());
 		Assert.Equal(2, GameFlowService.instance.GetUnlockedSeason());
+		Assert.Equal(0.25f, GameFlowService.instance.GetPlayerScore(PLAYER_TYPE.STICKMAN));
 	}
 
 	[Fact]

@@ -49,6 +49,7 @@ namespace AdvancedInputFieldPlugin
 		event Action<int> heightChanged;
 
 		public void AddKeyboardHeightChangedListener(Action<int> listener) { heightChanged += listener; }
+		public void RemoveKeyboardHeightChangedListener(Action<int> listener) { heightChanged -= listener; }
 	}
 
 	public static class NativeKeyboardManager
