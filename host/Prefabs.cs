@@ -242,7 +242,7 @@ public static class Prefabs
 		return g;
 	}
 
-	// ---- store (job 10) ----
+	// ---- store ----
 
 	/// <summary>The purchase page (inactive): one offer per product, each with its title, price and a button buying its product
 	/// (GameFlowService.OnClick_Purchase with the offer's IapProductDescriptor); the video offer, restore, close and promo icon.
@@ -389,7 +389,7 @@ public static class Prefabs
 		Draw(State<StateDraw>(s));
 	}
 
-	// ---- drawing (job 4) ----
+	// ---- drawing ----
 
 	/// <summary>StateDraw in screen pixels: the sheet (420x420, centred at 400,265) in a frame so the code can reset its local position,
 	/// the tool bar along the bottom (excluded from drawing), the size dialog with its slider (1..20) wired to OnSliderChangeStrokeSize.</summary>
@@ -415,7 +415,7 @@ public static class Prefabs
 		draw.textSlider = Txt(draw.sliderDialog, "textSlider");
 	}
 
-	// ---- job 12: the help video dialog; its lock is the help (SOS) button's lock in the level detail, so it is
+	// ---- the help video dialog; its lock is the help (SOS) button's lock in the level detail, so it is
 	// active only while that state is shown (elsewhere, as for the build tutorial, the video plays) ----
 	static void HelpVideo(Scene s)
 	{
@@ -431,7 +431,7 @@ public static class Prefabs
 		youtube.lockedIcon = detail.gameObject_sosLock = C(detail.gameObject_sosButton, "sosLock");
 	}
 
-	// ---- job 12: the notification banner, hidden above the top edge (0), slides down to show its texts ----
+	// ---- the notification banner, hidden above the top edge (0), slides down to show its texts ----
 	static void PushBanner(Scene s)
 	{
 		PushInterface push = s.Get<PushInterface>();
@@ -504,7 +504,7 @@ public static class Prefabs
 		return g;
 	}
 
-	// ---- job 3, build from a photo: the camera's size, the sliders and the title field as the scene wires them ----
+	// ---- build from a photo: the camera's size, the sliders and the title field as the scene wires them ----
 
 	static void BuildFromPhoto(Scene s)
 	{

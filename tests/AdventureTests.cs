@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 2: the adventure on the shipped campaign: season list, detail, load, play, victory, skip; the rules it rests on.
+// The adventure on the shipped campaign: season list, detail, load, play, victory, skip; the rules it rests on.
 public class AdventureTests
 {
 	static PW_Level Stage(string stage) => Data.instance.LoadListLevels(LIST_LEVEL_TYPE.CAMPAIGN).FindLevelByStage(stage, null);

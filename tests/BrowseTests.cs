@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 7: the levels published by another account and voted: catalogue, detail, like, play and reward, random, search, top, favourites.
+// The levels published by another account and voted: catalogue, detail, like, play and reward, random, search, top, favourites.
 public class BrowseTests
 {
 	/// <summary>Levels published by another account, then voted EASY on this device.</summary>

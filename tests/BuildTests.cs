@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 3: a level built from a photo of a drawing: select source, gallery, crop, compute, set up, test play, save.
+// A level built from a photo of a drawing: select source, gallery, crop, compute, set up, test play, save.
 public class BuildTests
 {
 	/// <summary>From the main menu, builds a LOCAL level from a drawing (the gallery's answer, a generated one by default) through

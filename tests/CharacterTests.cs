@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 9: characters, skins and powers: chosen in the choose-player dialog, unlocked with diamonds, applied in play.
+// Characters, skins and powers: chosen in the choose-player dialog, unlocked with diamonds, applied in play.
 public class CharacterTests
 {
 	static GameFlowService Flow => GameFlowService.instance;

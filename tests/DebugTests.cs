@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 13: the debug screen recomputes saved pictures one after another through the level processing.
+// The debug screen recomputes saved pictures one after another through the level processing.
 public class DebugTests
 {
 	// A drawing saved where the game keeps its pictures (as a photo or a drawing); without the green and blue blobs when bare.

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Job 4: draw a level on screen (StateDraw), compute it and set it up.
+// Draw a level on screen (StateDraw), compute it and set it up.
 // The sheet (512x512 texels) spans screen pixels 190..610 x 55..475 (host/Prefabs.cs), the tool bar lies below it.
 public class DrawTests
 {

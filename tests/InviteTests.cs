@@ -4,12 +4,12 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Job 12, invitations: a level published by one account is shared; its deep link, opened on another device, leads to that level being loaded.
+// Invitations: a level published by one account is shared; its deep link, opened on another device, leads to that level being loaded.
 public class InviteTests
 {
 	static void LoggedIn(GameSession g) => g.Until(() => AuthenticateInterface.status == AuthenticateInterface.STATUS.AUTHENTICATED && GoogleCloudInterface.working == 0);
 
-	// Published through the game's own client (job 6's test play and price are not this job's).
+	// Published through the game's own client (the test play and price of publishing are not tested here).
 	static PW_Level Publish(GameSession g, PW_Level level)
 	{
 		Game.instance.StartCoroutine(GoogleCloudInterface.instance.PublishLevel(level, true));

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 12, localisation: Local's file format, read through Local.Init/Get from resource files written in a temporary resources folder.
+// Localisation: Local's file format, read through Local.Init/Get from resource files written in a temporary resources folder.
 public class LocalTests
 {
 	[Fact]

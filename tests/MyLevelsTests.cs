@@ -3,7 +3,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Job 5: my levels: play, edit, delete, unpublish, share, statuses from the server, creation slots.
+// My levels: play, edit, delete, unpublish, share, statuses from the server, creation slots.
 public class MyLevelsTests
 {
 	static PW_ListLevels Mine => Data.instance.LoadListLevels(LIST_LEVEL_TYPE.LOCAL);

@@ -5,7 +5,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Job 6: publish a level to the game's server after a won test play, paid with diamonds, then share it.
+// Publish a level to the game's server after a won test play, paid with diamonds, then share it.
 public class PublishTests
 {
 	/// <summary>A level built as the user does, in ESCAPE mode (a test play can be won without collisions).</summary>

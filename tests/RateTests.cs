@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 8: untested levels of another account are played and voted (a difficulty, or refused with a moderator's reason) on the game server.
+// Untested levels of another account are played and voted (a difficulty, or refused with a moderator's reason) on the game server.
 public class RateTests
 {
 	/// <summary>Another device (its own data folder, so its own account, named Anna) builds levels from a drawing (escape mode, default start on the sheet) and publishes them; then this device starts again.</summary>

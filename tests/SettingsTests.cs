@@ -3,7 +3,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Job 11: settings (profile to the server, sound, music, video size, clear cache) and credits (links, hidden debug mode).
+// Settings (profile to the server, sound, music, video size, clear cache) and credits (links, hidden debug mode).
 public class SettingsTests
 {
 	static JsonNode ServerUser(GameSession g) =>

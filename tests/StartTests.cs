@@ -4,7 +4,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Job 1: start, log in on the game server, main menu, credits; progress saved in PlayerPrefs comes back on the next start.
+// Start, log in on the game server, main menu, credits; progress saved in PlayerPrefs comes back on the next start.
 public class StartTests
 {
 	static int Accounts(GameSession g) => JsonNode.Parse(File.ReadAllText(Path.Combine(g.ServerData, "users.json"))).AsObject().Count;

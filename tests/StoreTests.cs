@@ -4,7 +4,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Job 10: the store answers unpaid, no ad is ever ready, the licence-key service refuses; what a paid purchase grants is confirmed by the test.
+// The store answers unpaid, no ad is ever ready, the licence-key service refuses; what a paid purchase grants is confirmed by the test.
 public class StoreTests
 {
 	static bool Locked() => !GameFlowService.instance.IsUnlocked(FLOW.SILVER_VERSION) && !GameFlowService.instance.IsUnlocked(FLOW.GOLD_VERSION);
