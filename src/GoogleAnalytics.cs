@@ -54,33 +54,33 @@ public class GoogleAnalytics : MonoBehaviour
 		{
 			return;
 		}
-		AndroidJavaClass androidJavaClass = new AndroidJavaClass("java/util/Locale");
-		if (androidJavaClass != null)
+		AndroidJavaClass localeClass = new AndroidJavaClass("java/util/Locale");
+		if (localeClass != null)
 		{
-			AndroidJavaObject androidJavaObject = androidJavaClass.CallStatic<AndroidJavaObject>("getDefault", new object[0]);
-			if (androidJavaObject != null)
+			AndroidJavaObject defaultLocale = localeClass.CallStatic<AndroidJavaObject>("getDefault", new object[0]);
+			if (defaultLocale != null)
 			{
-				string text = androidJavaObject.Call<string>("toString", new object[0]);
-				if (text != null && text.Length == 5)
+				string localeName = defaultLocale.Call<string>("toString", new object[0]);
+				if (localeName != null && localeName.Length == 5)
 				{
-					culture = "&ul=" + text.Replace("_", "-");
+					culture = "&ul=" + localeName.Replace("_", "-");
 				}
 			}
 		}
-		AndroidJavaClass androidJavaClass2 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		if (androidJavaClass2 == null)
+		AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		if (unityPlayerClass == null)
 		{
 			return;
 		}
-		AndroidJavaObject androidJavaObject2 = androidJavaClass2.GetStatic<AndroidJavaObject>("currentActivity");
-		if (androidJavaObject2 == null)
+		AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
+		if (currentActivity == null)
 		{
 			return;
 		}
-		AndroidJavaObject androidJavaObject3 = androidJavaObject2.Call<AndroidJavaObject>("getPackageManager", new object[0]);
-		if (androidJavaObject3 != null)
+		AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager", new object[0]);
+		if (packageManager != null)
 		{
-			installer = androidJavaObject3.Call<string>("getInstallerPackageName", new object[1] { "com.obvimex.draw.your.game" });
+			installer = packageManager.Call<string>("getInstallerPackageName", new object[1] { "com.obvimex.draw.your.game" });
 			if (installer != null && installer.Length > 0)
 			{
 				installer = "&aiid=" + installer;
@@ -104,7 +104,7 @@ public class GoogleAnalytics : MonoBehaviour
 			if (FirebaseInterface.google_analytics)
 			{
 				title = "&cd=" + WWW.EscapeURL(title);
-				string url = "https://www.google-analytics.com/collect?v=1" + instance.culture + "&t=appview" + instance.screenRes + instance.appName + "&a=448166238&tid=UA-XXXXXXX-X" + instance.installer + instance.bundleID + instance.clientID + "&_u=.sB" + instance.appVersion + "&_v=ma1b3" + title;
+				string url = "https://www.google-analytics.com/collect?v=1" + instance.culture + "&t=appview" + instance.screenRes + instance.appName + "&a=448166238" + propertyID + instance.installer + instance.bundleID + instance.clientID + "&_u=.sB" + instance.appVersion + "&_v=ma1b3" + title;
 				instance.Enqueue(url);
 			}
 		}
@@ -179,31 +179,31 @@ public class GoogleAnalytics : MonoBehaviour
 		{
 			titleCat = "&ec=" + WWW.EscapeURL(titleCat);
 			titleAction = "&ea=" + WWW.EscapeURL(titleAction);
-			string text = string.Empty;
+			string valueParam = string.Empty;
 			if (label.Length > 0)
 			{
 				label = "&el=" + WWW.EscapeURL(label);
 			}
 			if (value != -33333.0)
 			{
-				text = "&ev=" + value.ToString(CultureInfo.InvariantCulture);
+				valueParam = "&ev=" + value.ToString(CultureInfo.InvariantCulture);
 			}
-			string url = "https://www.google-analytics.com/collect?v=1" + instance.culture + "&t=event" + instance.screenRes + instance.appName + "&a=448166238&tid=UA-XXXXXXX-X" + instance.installer + instance.bundleID + instance.clientID + "&_u=.sB" + instance.appVersion + "&_v=ma1b3" + titleCat + titleAction + label + text;
+			string url = "https://www.google-analytics.com/collect?v=1" + instance.culture + "&t=event" + instance.screenRes + instance.appName + "&a=448166238" + propertyID + instance.installer + instance.bundleID + instance.clientID + "&_u=.sB" + instance.appVersion + "&_v=ma1b3" + titleCat + titleAction + label + valueParam;
 			instance.Enqueue(url);
 		}
 	}
 
 	public static void LogTransaction(string transactionID, string productID, decimal revenue, string currency)
 	{
-		if (FirebaseInterface.google_analytics && ((bool)instance && !Game.IsDebugMode))
+		if (FirebaseInterface.google_analytics && (instance && !Game.IsDebugMode))
 		{
 			transactionID = "&ti=" + WWW.EscapeURL(transactionID);
-			string text = "&t=transaction";
-			string text2 = "&tr=" + revenue.ToString(CultureInfo.InvariantCulture);
-			string text3 = "&cu=" + currency;
-			string text4 = "&pa=purchase";
+			string hitType = "&t=transaction";
+			string revenueParam = "&tr=" + revenue.ToString(CultureInfo.InvariantCulture);
+			string currencyParam = "&cu=" + currency;
+			string actionParam = "&pa=purchase";
 			productID = "&pr1id=" + productID;
-			string url = "https://www.google-analytics.com/collect?v=1" + text + transactionID + text2 + text3 + text4 + productID + instance.screenRes + instance.appName + propertyID + instance.installer + instance.bundleID + instance.clientID + instance.appVersion;
+			string url = "https://www.google-analytics.com/collect?v=1" + hitType + transactionID + revenueParam + currencyParam + actionParam + productID + instance.screenRes + instance.appName + propertyID + instance.installer + instance.bundleID + instance.clientID + instance.appVersion;
 			instance.Enqueue(url);
 		}
 	}

@@ -144,7 +144,6 @@ public sealed class GoogleAnalyticsHelper : MonoBehaviour {
 		DateTime now                   = System.DateTime.Now;
 		DateTime theEpoch              = System.Convert.ToDateTime("1/1/1970 0:00:00 AM");
 		TimeSpan timeSinceStart        = now.Subtract(theEpoch);
-		long retVal                    = ((((timeSinceStart.Days*24)+timeSinceStart.Hours)*60+timeSinceStart.Minutes)*60+timeSinceStart.Seconds);
-		return retVal;
+		return ((((timeSinceStart.Days*24)+timeSinceStart.Hours)*60+timeSinceStart.Minutes)*60+timeSinceStart.Seconds);
 	}
 }

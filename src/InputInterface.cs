@@ -84,15 +84,15 @@ public class InputInterface : MonoBehaviour
         {
           if (camera == null)
           {
-            Vector2 x = new Vector2(Input.touches[0].position.x, Input.touches[0].position.y);
-            Vector2 y = new Vector2(Input.touches[1].position.x, Input.touches[1].position.y);
-            return Vector2.Distance(x, y);
+            Vector2 touch0 = new Vector2(Input.touches[0].position.x, Input.touches[0].position.y);
+            Vector2 touch1 = new Vector2(Input.touches[1].position.x, Input.touches[1].position.y);
+            return Vector2.Distance(touch0, touch1);
           }
           else
           {
-            Vector3 x = camera.ScreenToWorldPoint(new Vector3(Input.touches[0].position.x, Input.touches[0].position.y, -camera.transform.position.z));
-            Vector3 y = camera.ScreenToWorldPoint(new Vector3(Input.touches[1].position.x, Input.touches[1].position.y, -camera.transform.position.z));
-            return Vector3.Distance(x, y);
+            Vector3 touch0 = camera.ScreenToWorldPoint(new Vector3(Input.touches[0].position.x, Input.touches[0].position.y, -camera.transform.position.z));
+            Vector3 touch1 = camera.ScreenToWorldPoint(new Vector3(Input.touches[1].position.x, Input.touches[1].position.y, -camera.transform.position.z));
+            return Vector3.Distance(touch0, touch1);
           }
         }
       }

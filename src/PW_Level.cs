@@ -209,10 +209,10 @@ public class PW_Level
 
 	public static string ToHex (string str)
 	{
-		string text = string.Empty;
+		string hex = string.Empty;
 		foreach (char c in str)
-			text += ((int)c).ToString ("x2");
-		return text;
+			hex += ((int)c).ToString ("x2");
+		return hex;
 	}
 
 	public static PW_Level.DIFFICULTY GetDifficulty (string difficultyStr)
@@ -1042,7 +1042,7 @@ public class PW_Level
 	// Do not change this function ! Network conflict
 	public string GetFileName (FILETYPE fileType, int page = 0)
 	{
-		string	path = ((string) (this.path + _id.ToString()));
+		string	path = this.path + _id.ToString();
 		
 		switch (fileType) {
 		case FILETYPE.THUMBNAIL: return path + "s.png";

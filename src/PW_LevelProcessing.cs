@@ -791,11 +791,11 @@ public class PW_LevelProcessing
         float v = background[x, y].color.v;
         int xx = x;
         int yy = y;
-        int step = 60;
+        int searchRadius = 60;
 
-        for (int i = Mathf.Max(5, x - step); i < x + step && i < width - 5; i += 5)
+        for (int i = Mathf.Max(5, x - searchRadius); i < x + searchRadius && i < width - 5; i += 5)
         {
-            for (int j = Mathf.Max(5, y - step); j < y + step && j < height - 5; j += 5)
+            for (int j = Mathf.Max(5, y - searchRadius); j < y + searchRadius && j < height - 5; j += 5)
             {
                 float vv = background[i, j].color.v;
                 float ss = background[i, j].color.s;
@@ -838,8 +838,8 @@ public class PW_LevelProcessing
 
         for (int i = 0; i < shapes.Count; i++)
         {
-            PW_Shape b = shapes[i];
-            GameObject.Destroy(b.gameObject);
+            PW_Shape shape = shapes[i];
+            GameObject.Destroy(shape.gameObject);
         }
         shapes.Clear();
     }
@@ -1176,9 +1176,7 @@ public class PW_LevelProcessing
     /// <returns>PW_Shape</returns>
     private PW_Shape CreateShape(PW_Shape.SHAPE_TYPE color, Vector2 position)
     {
-        PW_Shape s = new PW_Shape(position, color, levelData.textureBackground);
-
-        return s;
+        return new PW_Shape(position, color, levelData.textureBackground);
     }
 
     /// <summary>
@@ -1234,12 +1232,7 @@ public class PW_LevelProcessing
                 continue;
             }
 
-            COLLISION_TYPE collisionType;
-
-            collisionType = COLLISION_TYPE.COL_2D_EDGE;
-
-
-            shape.GenerateMesh(true, collisionType, false);
+            shape.GenerateMesh(true, COLLISION_TYPE.COL_2D_EDGE, false);
 
 
             if (shape.gameObject != null && page != null && page.gameObject != null)

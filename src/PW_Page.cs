@@ -278,7 +278,7 @@ public class PW_Page
 			    MonoBehaviour.Destroy(oldObject);
 			}
 			
-			gameObject = (GameObject)MonoBehaviour.Instantiate(Game.instance.ecran, gameObjectPosition, Game.instance.ecran.transform.rotation);
+			gameObject = MonoBehaviour.Instantiate(Game.instance.ecran, gameObjectPosition, Game.instance.ecran.transform.rotation);
 			gameObject.name = pageIndex;
 			
 			screen = gameObject.transform.Find("Ecran").gameObject;

@@ -68,7 +68,7 @@ public abstract class PlayerControl : MonoBehaviour
         }
 
         previousTouch = shapeActionCollide.shape.type;
-        LevelConfig.TOUCH_ACTION action = level.config.blocHitAction[4, (int)shapeActionCollide.shape.type];
+        LevelConfig.TOUCH_ACTION action = level.config.blocHitAction[(int)LevelConfig.TOUCH_TYPE.TOUCH_PLAYER, (int)shapeActionCollide.shape.type];
         DoAction(action, point, normal.normalized);
     }
 

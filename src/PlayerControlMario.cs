@@ -93,16 +93,16 @@ public class PlayerControlMario : PlayerControl
 	public void UpdateType()
 	{
 		// Retrieve type from info
-		PLAYER_TYPE idscope = 0;
-		for(; idscope < PLAYER_TYPE.INVALID; idscope++)
+		PLAYER_TYPE playerType = 0;
+		for(; playerType < PLAYER_TYPE.INVALID; playerType++)
 		{
-			if(idscope.ToString() == typeStr)
+			if(playerType.ToString() == typeStr)
 			{
-				type = idscope;
+				type = playerType;
 				break;
 			}
 		}
-		if(idscope == PLAYER_TYPE.INVALID)
+		if(playerType == PLAYER_TYPE.INVALID)
 		{
 			Debug.LogError("INVALID prefab Player!!! " + typeStr);
 		}
@@ -636,7 +636,7 @@ public class PlayerControlMario : PlayerControl
 			{
 				nextPowerCall = Time.time + 0.3f;
 				// Blue block spawn
-				GameObject blueElement = (GameObject)Instantiate(PlayerInterface.instance.gameObject_BlueElement);
+				GameObject blueElement = Instantiate(PlayerInterface.instance.gameObject_BlueElement);
 				blueElement.transform.position = this.transform.position + Vector3.right * this.transform.localScale.x;
 				blueElement.transform.rotation = this.transform.rotation;
 				blueElement.transform.localScale = this.transform.localScale;
@@ -654,7 +654,7 @@ public class PlayerControlMario : PlayerControl
 			if(IsPowerReady())
 			{
 				nextPowerCall = Time.time + 0.3f;
-				PlayerControlMario playerBis = (PlayerControlMario)Instantiate(this, transform.parent);
+				PlayerControlMario playerBis = Instantiate(this, transform.parent);
 				playerBis.transform.position = this.transform.position + new Vector3(Random.Range(-1f, 1f), Random.value*1f, 0f);
 				playerBis.transform.rotation = this.transform.rotation;
 				// perso uniquement
@@ -685,18 +685,15 @@ public class PlayerControlMario : PlayerControl
 				{
 					case 0:
 					this.transform.localScale = initLocalScale;
-					var rb = GetComponent<Rigidbody2D>();
-					rb.mass = 1f;
+					GetComponent<Rigidbody2D>().mass = 1f;
 					break;
 					case 1:
 					this.transform.localScale = initLocalScale * 1.6f;
-					var rb1 = GetComponent<Rigidbody2D>();
-					rb1.mass = 1.2f;
+					GetComponent<Rigidbody2D>().mass = 1.2f;
 					break;
 					case 2:
 					this.transform.localScale = initLocalScale * 0.7f;
-					var rb2 = GetComponent<Rigidbody2D>();
-					rb2.mass = 0.9f;
+					GetComponent<Rigidbody2D>().mass = 0.9f;
 					break;
 				}
 			}
@@ -738,8 +735,8 @@ public class PlayerControlMario : PlayerControl
 				if(debug) {
 					Debug.Log("Open Shield");
 				}
-				nextPowerCall = Time.time + 20f;
-				GameObject shield = (GameObject)Instantiate(PlayerInterface.instance.gameObject_Shield, this.transform);
+				nextPowerCall = Time.time + SHIELD_RECHARGE;
+				GameObject shield = Instantiate(PlayerInterface.instance.gameObject_Shield, this.transform);
 				shield.transform.localPosition = Vector3.zero;
 				Destroy(shield, 4f);
 			}
@@ -755,7 +752,7 @@ public class PlayerControlMario : PlayerControl
 				{
 					fireBalls = new GameObject();
 				}
-				FireBall fireball = (FireBall)Instantiate(PlayerInterface.instance.prefab_FireBallBlue, fireBalls.transform);
+				FireBall fireball = Instantiate(PlayerInterface.instance.prefab_FireBallBlue, fireBalls.transform);
 				fireball.SetMode(POWER_TYPE.FIRE_BLUE);
 				fireball.transform.position = this.transform.position;
 				fireball.transform.rotation = Quaternion.Euler(0f, this.transform.localScale.x > 0 ? 0 : 180f, 0f);
@@ -774,7 +771,7 @@ public class PlayerControlMario : PlayerControl
 				{
 					fireBalls = new GameObject();
 				}
-				FireBall fireball = (FireBall)Instantiate(PlayerInterface.instance.prefab_FireBallBlue, fireBalls.transform);
+				FireBall fireball = Instantiate(PlayerInterface.instance.prefab_FireBallBlue, fireBalls.transform);
 				fireball.SetMode(POWER_TYPE.FIRE_RED);
 				fireball.transform.position = this.transform.position;
 				fireball.transform.rotation = Quaternion.Euler(0f, this.transform.localScale.x > 0 ? 0 : 180f, 0f);

@@ -31,7 +31,7 @@ public class PlayerControlPhysics : PlayerControl
 	void OnCollisionEnter2D(Collision2D collision)
 	{
 		// Nearest point check
-		ShapeAction shapeAction = (ShapeAction) collision.gameObject.GetComponent (typeof(ShapeAction));
+		ShapeAction shapeAction = collision.gameObject.GetComponent<ShapeAction> ();
 		if(shapeAction != null)
 		{
 			if(shapeAction.shape.type == PW_Shape.SHAPE_TYPE.RED)

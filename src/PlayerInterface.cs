@@ -42,9 +42,9 @@ public class PlayerInterface : MonoBehaviour
 
     public static PLAYER_TYPE FindPlayerTypeFromString(string name)
     {
-        // Tries each value from STICKMAN while its integer is below 14 and compares enum names
+        // Tries each value from STICKMAN up to COUNT and compares enum names
         // with exact case; no match gives INVALID.
-        for (PLAYER_TYPE i = PLAYER_TYPE.STICKMAN; (int)i < 14; i++)
+        for (PLAYER_TYPE i = PLAYER_TYPE.STICKMAN; i < PLAYER_TYPE.COUNT; i++)
         {
             if (i.ToString() == name)
                 return i;
@@ -75,12 +75,12 @@ public class PlayerInterface : MonoBehaviour
     {
         playerList.Clear();
 
-        foreach (GameObject gameObject in playerPrefabs)
+        foreach (GameObject prefab in playerPrefabs)
         {
-            if (gameObject == null)
+            if (prefab == null)
                 continue;
 
-            PlayerControlMario playerMario = gameObject.GetComponent<PlayerControlMario>();
+            PlayerControlMario playerMario = prefab.GetComponent<PlayerControlMario>();
 
             if (playerMario == null)
                 continue;

@@ -55,9 +55,9 @@ public class Prices
 	{
 		switch ( rating )
 		{
-			case 0 : return 1;
-			case 1 : return 10;
-			case 2 : return 20;
+			case 0 : return WIN_ADVENTURE_0_STAR_PRICE;
+			case 1 : return WIN_ADVENTURE_1_STAR_PRICE;
+			case 2 : return WIN_ADVENTURE_2_STAR_PRICE;
 			case 3 : return WIN_ADVENTURE_3_STAR_PRICE;
 		}
 		return 0;

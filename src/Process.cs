@@ -32,14 +32,14 @@ public class Process : MonoBehaviour
 
 	public static void SendEvent(string method, bool success, object param1, object param2)
 	{
-		PWEvent pWEvent = new PWEvent();
-		pWEvent.method = method;
-		pWEvent.success = success;
-		pWEvent.param1 = param1;
-		pWEvent.param2 = param2;
+		PWEvent evt = new PWEvent();
+		evt.method = method;
+		evt.success = success;
+		evt.param1 = param1;
+		evt.param2 = param2;
 		lock (Process.messsageList)
 		{
-			Process.messsageList.Add(pWEvent);
+			Process.messsageList.Add(evt);
 		}
 	}
 
@@ -49,13 +49,13 @@ public class Process : MonoBehaviour
 		{
 			lock (Process.messsageList)
 			{
-				PWEvent pWEvent = (PWEvent)Process.messsageList[0];
+				PWEvent evt = (PWEvent)Process.messsageList[0];
 				for (int i = 0; i < base.transform.childCount; i++)
 				{
 					Transform child = base.transform.GetChild(i);
 					if (child.gameObject.activeInHierarchy)
 					{
-						child.gameObject.SendMessage(pWEvent.method, pWEvent, SendMessageOptions.DontRequireReceiver);
+						child.gameObject.SendMessage(evt.method, evt, SendMessageOptions.DontRequireReceiver);
 					}
 				}
 				Process.messsageList.RemoveAt(0);
@@ -93,7 +93,7 @@ public class Process : MonoBehaviour
 		{
 			GoogleAnalytics.LogScreen(newState.ToString());
 		}
-		Type type = null;
+		Type previousState = null;
 		if (newState == null)
 		{
 			UnityEngine.Debug.LogError("=> NULL STATE");
@@ -101,7 +101,7 @@ public class Process : MonoBehaviour
 		}
 		if (Process.stateProcess != null)
 		{
-			type = Process.stateProcess.GetType();
+			previousState = Process.stateProcess.GetType();
 			Process.stateProcess.Exit();
 			Process.stateProcess.gameObject.SetActive(false);
 			Process.stateProcess = null;
@@ -118,10 +118,10 @@ public class Process : MonoBehaviour
 		if (Process.stateProcess == null)
 		{
 			UnityEngine.Debug.LogWarning("Not existing state + " + Process._state.ToString());
-			GameObject gameObject = new GameObject();
-			gameObject.name = Process._state.ToString();
-			gameObject.transform.parent = Process.instance.transform;
-			Process.stateProcess = (gameObject.AddComponent(Process._state) as StateProcess);
+			GameObject stateObject = new GameObject();
+			stateObject.name = Process._state.ToString();
+			stateObject.transform.parent = Process.instance.transform;
+			Process.stateProcess = (stateObject.AddComponent(Process._state) as StateProcess);
 		}
 		else if (!Process.stateProcess.gameObject.activeInHierarchy)
 		{
@@ -139,7 +139,7 @@ public class Process : MonoBehaviour
 		{
 			Process.instance.backgroundWhite.SetActive(false);
 		}
-		Process.stateProcess.SetExtra(extra, extra2, type);
+		Process.stateProcess.SetExtra(extra, extra2, previousState);
 		Process.stateProcess.Initialize();
 		Process.stateProcess.Init();
 		extra = null;
@@ -164,7 +164,7 @@ public class Process : MonoBehaviour
 		{
 			return Process.stateProcess as T;
 		}
-		return (T)((object)null);
+		return null;
 	}
 
 	public StateProcess GetProcess(Type stateType)

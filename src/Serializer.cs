@@ -88,9 +88,9 @@ public class Serializer
 
     public static string CalculateSHA512Hash(string input)
     {
-        SHA512 md5 = SHA512Managed.Create();
+        SHA512 sha512 = SHA512Managed.Create();
         byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(input);
-        byte[] hash = md5.ComputeHash(inputBytes);
+        byte[] hash = sha512.ComputeHash(inputBytes);
 
         // step 2, convert byte array to hex string
         StringBuilder sb = new StringBuilder();
