@@ -97,15 +97,15 @@ public class Access_ButtonSkin : MonoBehaviour
             rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, 20 + 100 * skin.sets.Length);
 
             // Set Image
-            int covrVal = Game.instance.gameData.GetSkinValue(skin);
-            if (covrVal == -1) covrVal = 0;
-            if (covrVal >= 0 && covrVal < skin.sets.Length)
+            int skinValue = Game.instance.gameData.GetSkinValue(skin);
+            if (skinValue == -1) skinValue = 0;
+            if (skinValue >= 0 && skinValue < skin.sets.Length)
             {
-                imageMainChoice.sprite = skin.sets[covrVal].sprite_menu;
+                imageMainChoice.sprite = skin.sets[skinValue].sprite_menu;
             }
             else
             {
-                Debug.LogError("Skin " + playerType + " value out of range " + covrVal);
+                Debug.LogError("Skin " + playerType + " value out of range " + skinValue);
                 if (skin.sets.Length > 0) imageMainChoice.sprite = skin.sets[0].sprite_menu;
             }
 

@@ -114,8 +114,8 @@ public class Access_ChoosePlayer : MonoBehaviour {
 
 
             const int width = 7;
-            int current_years = 0;
-            int current_width = 0;
+            int current_row = 0;
+            int current_index = 0;
             playersList = new List<Access_SelectPlayer>();
 
             for (PLAYER_TYPE playerType = PLAYER_TYPE.STICKMAN; playerType < PLAYER_TYPE.COUNT; playerType++)
@@ -131,11 +131,11 @@ public class Access_ChoosePlayer : MonoBehaviour {
                 // Create Prefab
                 GameObject choice = Instantiate(prefabChoosePlayer, dialog_choosePlayer);
                 // Set position
-                if (current_width > 0 && current_width % width == 0)
+                if (current_index > 0 && current_index % width == 0)
                 {
-                    current_years++;
+                    current_row++;
                 }
-                choice.transform.localPosition = new Vector3((current_width % width) * 200 - 600, 200 - 400 * current_years);
+                choice.transform.localPosition = new Vector3((current_index % width) * 200 - 600, 200 - 400 * current_row);
                 Access_SelectPlayer selectPlayer = choice.GetComponent<Access_SelectPlayer>();
                 if (selectPlayer == null)
                 {
@@ -147,7 +147,7 @@ public class Access_ChoosePlayer : MonoBehaviour {
                 selectPlayer.Set(this);
                 selectPlayer.Refresh();
 
-                current_width++;
+                current_index++;
                
             }
         }
@@ -211,8 +211,8 @@ public class Access_ChoosePlayer : MonoBehaviour {
     {
         if (Game.IsDebugMode)
         {
-            GUIStyle gUIStyle = new GUIStyle();
-            gUIStyle.normal.textColor = Color.black;
+            GUIStyle style = new GUIStyle();
+            style.normal.textColor = Color.black;
             if (detailPage)
             {
                 if (GUI.Button(Game.MyRect(10, 445, 95, 30), "SCORE++"))

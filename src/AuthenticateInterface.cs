@@ -137,8 +137,7 @@ public class AuthenticateInterface : MonoBehaviour
     {
         if (debug)
         {
-            var st = UnityEngine.StackTraceUtility.ExtractStackTrace();
-            Debug.Log(st);
+            Debug.Log(UnityEngine.StackTraceUtility.ExtractStackTrace());
             Debug.Log("ConnectWithPlayServices();");
         }
         if (!Social.localUser.authenticated)

@@ -117,7 +117,7 @@ public class CameraZoom : MonoBehaviour
 
 	public void SetPosition (Vector3 position)
 	{
-		Quaternion quaternion = Quaternion.identity;
+		Quaternion rotation = Quaternion.identity;
 		// Any depth below -1000 is replaced by -999.
 		if (position.z < -1000) {
 			position.z = -999;
@@ -132,15 +132,15 @@ public class CameraZoom : MonoBehaviour
 				position.x -= PlayerControl.instance.transform.localScale.x * 1.5f;
 			}
 			if (PlayerControl.instance != null && PlayerControl.instance.transform.localScale.x > 0) {
-				quaternion = Quaternion.Euler(0,65,0);
+				rotation = Quaternion.Euler(0,65,0);
 			} else {
-				quaternion = Quaternion.Euler(0,-65,0);
+				rotation = Quaternion.Euler(0,-65,0);
 			}
 
 		}
 		
 		SetDestPosition (position);
-		destRotation = quaternion;
+		destRotation = rotation;
 	}
 
 	public void SetZoom (float zoom)

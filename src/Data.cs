@@ -77,7 +77,7 @@ public class Data {
 
 	public void ClearCache() {
 		CleanMemory();
-		for (LIST_LEVEL_TYPE listType = LIST_LEVEL_TYPE.CAMPAIGN; (int)listType < 10; listType++) {
+		for (LIST_LEVEL_TYPE listType = LIST_LEVEL_TYPE.CAMPAIGN; listType < LIST_LEVEL_TYPE.NONE; listType++) {
 			EraseFile(listType);
 		}
 	}

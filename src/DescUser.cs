@@ -114,9 +114,9 @@ public class LevelStat {
 
 	public static string GetScoreString(float score) {
 		int scoreTwoDecimal = (int)(score * 100) % 100;
-		int separator = ((int)score) % 60;
+		int seconds = ((int)score) % 60;
 		int minutes = ((int)score) / 60;
-		return minutes.ToString() + ":" + separator.ToString("00") + "." + scoreTwoDecimal.ToString("00");
+		return minutes.ToString() + ":" + seconds.ToString("00") + "." + scoreTwoDecimal.ToString("00");
 	}
 
 	public override string ToString ()

@@ -47,7 +47,7 @@ public class DownloadService : MonoBehaviour {
 			{
 				currentRequest = requests.Dequeue();
 				max = currentRequest.subRequests.Count;
-				parcec = 1.0f / max;
+				progressPerSubRequest = 1.0f / max;
 			}
 		}
 		else if(currentRequest.currentSubRequest == null)
@@ -81,8 +81,7 @@ public class DownloadService : MonoBehaviour {
 	{
 		Request request = new Request();
 		request.subRequests = new Queue<SubRequest>();
-		SubRequest toto = new SubRequest(url, filename);
-		request.subRequests.Enqueue(toto);
+		request.subRequests.Enqueue(new SubRequest(url, filename));
 		request.callback = callback;
 		requests.Enqueue(request);
 	}
@@ -96,7 +95,7 @@ public class DownloadService : MonoBehaviour {
 	}
 
 	private float max;
-	private float parcec;
+	private float progressPerSubRequest;
 	
 	IEnumerator DownloadFile(string url, string filename) 
 	{
@@ -114,7 +113,7 @@ public class DownloadService : MonoBehaviour {
             {
 				if(currentRequest!= null && currentRequest.level!= null)
 				{
-					currentRequest.level.progress = (max - (currentRequest.subRequests.Count +1) + www.progress) * parcec;
+					currentRequest.level.progress = (max - (currentRequest.subRequests.Count +1) + www.progress) * progressPerSubRequest;
 				}
 
 				yield return null;

@@ -174,8 +174,8 @@ public class Game : MonoBehaviour {
 		// local copy is never overwritten.
 		if(!File.Exists(path+"CAMPAIGN/CAMPAIGN.llv"))
 		{
-			TextAsset test = Resources.Load("CAMPAIGN", typeof(TextAsset)) as TextAsset;  
-			File.WriteAllBytes (path+"CAMPAIGN/CAMPAIGN.llv" , test.bytes);
+			TextAsset campaignAsset = Resources.Load("CAMPAIGN", typeof(TextAsset)) as TextAsset;  
+			File.WriteAllBytes (path+"CAMPAIGN/CAMPAIGN.llv" , campaignAsset.bytes);
 		}
 	}
 	

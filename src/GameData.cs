@@ -49,8 +49,8 @@ public class GameData
         // New skin serialization
         string skinsSerialized = PlayerPrefs.GetString("skins", string.Empty);
         skins = new Dictionary<Tuple<PLAYER_TYPE, string>, int>();
-        string[] Skins = skinsSerialized.Split(';');
-        foreach (string skin in Skins)
+        string[] skinEntries = skinsSerialized.Split(';');
+        foreach (string skin in skinEntries)
         {
             string[] content = skin.Split(new char[] {'='}, 2);
             if (content.Length == 2)
@@ -73,11 +73,11 @@ public class GameData
     public void UpdateUser(JSON_User user)
     {
         if(user.favorites != null) {
-            foreach (string greyShaper in user.favorites)
+            foreach (string favorite in user.favorites)
             {
-                if (!Game.instance.gameData.user.favorites.Contains(greyShaper))
+                if (!Game.instance.gameData.user.favorites.Contains(favorite))
                 {
-                    Game.instance.gameData.user.favorites.Add(greyShaper);
+                    Game.instance.gameData.user.favorites.Add(favorite);
                 }
             }
         }
