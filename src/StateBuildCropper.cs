@@ -177,8 +177,7 @@ public class StateBuildCropper : StateProcess
 			{
 				Vector3 delta =  InputInterface.deltaPosition();
 				Vector2 vd1 = new Vector2  ( mousePos.x - delta.x ,  mousePos.y- delta.y );
-				Vector2 vd2 =v2;
-				Vector2 wvd = mainCamera.ScreenToWorldPoint (vd1) - mainCamera.ScreenToWorldPoint (vd2) ;
+				Vector2 wvd = mainCamera.ScreenToWorldPoint (vd1) - mainCamera.ScreenToWorldPoint (v2) ;
 
 				foreach(RectTransform r in dots)
 					r.transform.Translate(-wvd);
@@ -385,12 +384,12 @@ public class StateBuildCropper : StateProcess
 				// Line i joins corner 2i to corner 2i+2, wrapping to dot 0; this needs at most
 				// four lines. The vector points back from the next corner, so the 180 added below
 				// turns the bar toward it.
-				Vector3 dot = dots[2*i].anchoredPosition-dots[(2*i+2)%dots.Length].anchoredPosition;
-				lines[i].sizeDelta = new Vector2(dot.magnitude,6);
+				Vector3 side = dots[2*i].anchoredPosition-dots[(2*i+2)%dots.Length].anchoredPosition;
+				lines[i].sizeDelta = new Vector2(side.magnitude,6);
 				lines[i].pivot = new Vector2(0,0.5f);
 
 				lines[i].localPosition = dots[2*i].localPosition;
-				float angle = Mathf.Atan2(dot.y,dot.x)*Mathf.Rad2Deg;
+				float angle = Mathf.Atan2(side.y,side.x)*Mathf.Rad2Deg;
 				lines[i].localRotation = Quaternion.Euler(0,0,angle+180);
 			}
 	}

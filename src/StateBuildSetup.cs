@@ -464,9 +464,9 @@ public class StateBuildSetup : StateProcess
 				case STATE.MOVING_PLAYER:
 					if(InputInterface.touchCount() == 1)
 					{
-						Vector3 deltaPosition = mainCamera.ScreenToWorldPoint( InputInterface.position() - InputInterface.deltaPosition() );
+						Vector3 previousPosition = mainCamera.ScreenToWorldPoint( InputInterface.position() - InputInterface.deltaPosition() );
 						Vector3 position = mainCamera.ScreenToWorldPoint( InputInterface.position() );
-						Vector3 delta = deltaPosition - position;
+						Vector3 delta = previousPosition - position;
 
 						startingPoint.transform.Translate(-delta);
 						level.startPosition = new Vector2Serializer(startingPoint.transform.position.x, startingPoint.transform.position.y);
@@ -484,13 +484,13 @@ public class StateBuildSetup : StateProcess
 						PW_Page page = level.pages[selectedPage];
 						if(page != null && page.gameObject != null)
 						{
-							Vector3 deltaPosition = InputInterface.position() - InputInterface.deltaPosition();
+							Vector3 previousPosition = InputInterface.position() - InputInterface.deltaPosition();
 							Vector3 position = InputInterface.position();
-							deltaPosition.z = -mainCamera.transform.position.z;
+							previousPosition.z = -mainCamera.transform.position.z;
 							position.z = -mainCamera.transform.position.z;
-							deltaPosition = mainCamera.ScreenToWorldPoint( deltaPosition );
+							previousPosition = mainCamera.ScreenToWorldPoint( previousPosition );
 							position = mainCamera.ScreenToWorldPoint( position );
-							Vector2 delta = position - deltaPosition;
+							Vector2 delta = position - previousPosition;
 
 							page.position.x += delta.x;
 							page.position.y += delta.y;
@@ -557,13 +557,13 @@ public class StateBuildSetup : StateProcess
 					{
 						if(selectedShape != null && selectedShape.action == PW_Shape.SHAPE_ACTION.MOVE)
 						{
-							Vector3 deltaPosition = InputInterface.position() - InputInterface.deltaPosition();
+							Vector3 previousPosition = InputInterface.position() - InputInterface.deltaPosition();
 							Vector3 position = InputInterface.position();
-							deltaPosition.z = -mainCamera.transform.position.z;
+							previousPosition.z = -mainCamera.transform.position.z;
 							position.z = -mainCamera.transform.position.z;
-							deltaPosition = mainCamera.ScreenToWorldPoint( deltaPosition );
+							previousPosition = mainCamera.ScreenToWorldPoint( previousPosition );
 							position = mainCamera.ScreenToWorldPoint( position );
-							Vector2 delta = deltaPosition - position;
+							Vector2 delta = previousPosition - position;
 
 							selectedShape.value1 += delta.x;
 							selectedShape.value2 += delta.y;
@@ -1308,7 +1308,6 @@ public class StateBuildSetup : StateProcess
 		backscreenScrollContent.sizeDelta = new Vector2((Game.instance.backscreenList.Length+1)*300,backscreenScrollContent.sizeDelta.y);
 		for(int i = 0; i < Game.instance.backscreenList.Length; i++)
 		{
-			int k = i;
 			GameObject obj = Instantiate(backscreenPrefab);
 			obj.transform.SetParent(backscreenScrollContent.transform);
 			obj.transform.localScale = Vector3.one;
@@ -1340,7 +1339,7 @@ public class StateBuildSetup : StateProcess
 			}
 			
 			RectTransform rect = obj.GetComponent<RectTransform>();
-			rect.anchoredPosition = new Vector3(200+300*k,0);
+			rect.anchoredPosition = new Vector3(200+300*i,0);
 			Image imageButton = obj.GetComponent<Image>();
 			imageButton.sprite = Game.instance.backscreenList[i];
 			Button myButton = obj.GetComponent<Button>();

@@ -9,7 +9,7 @@ using AdvancedInputFieldPlugin;
 public class StateConfig : StateProcess
 {
     public Vector2 scrollPosition = Vector2.zero;
-    int x = 1000;
+    int labelY = 1000;
     private bool showPanel = true;
 
     public Text text_ClearCache;
@@ -109,8 +109,7 @@ public class StateConfig : StateProcess
                         continue;
                     }
 
-                    unknown = new Pays(split[0], split[1]);
-                    listPays.Add(unknown);
+                    listPays.Add(new Pays(split[0], split[1]));
                 }
             }
 
@@ -191,7 +190,7 @@ public class StateConfig : StateProcess
                     if(texflag != null)
                     {
                         image_PaysFlag.texture = texflag;
-                        text_Pays.text = pys.name.ToString();
+                        text_Pays.text = pys.name;
                     }
                 }
             }
@@ -317,7 +316,7 @@ public class StateConfig : StateProcess
                 {
                     Pays pys = listPays[i];
 
-                    GameObject gameObject_paysCellule = GameObject.Instantiate(gameObject_paysCellulePrefab) as GameObject;
+                    GameObject gameObject_paysCellule = GameObject.Instantiate(gameObject_paysCellulePrefab);
                     gameObject_paysCellule.transform.SetParent(paysParentTransform);
 
                     RectTransform rectTransform_cellule = gameObject_paysCellule.GetComponent<RectTransform>();
@@ -375,7 +374,7 @@ public class StateConfig : StateProcess
                     if (texflag != null)
                     {
                         image_PaysFlag.texture = texflag;
-                        text_Pays.text = pys.name.ToString();
+                        text_Pays.text = pys.name;
                     }
                 }
             }
@@ -403,42 +402,42 @@ public class StateConfig : StateProcess
             // Debug
             scrollPosition = GUI.BeginScrollView(Game.MyRect(40, 40, 720, 400), scrollPosition, Game.MyRect(0, 0, 1000, h));
 
-            x = 0;
+            labelY = 0;
 
             GUI.DrawTexture(Game.MyRect(0, 0, 920, h), Game.instance.textureWhite);
-            GUI.Label(Game.MyRect(5, x += size, w, 40), "gameFlow = " + GameFlowService.instance, noir);
+            GUI.Label(Game.MyRect(5, labelY += size, w, 40), "gameFlow = " + GameFlowService.instance, noir);
 
-            x += (size * 3);
+            labelY += (size * 3);
 
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "session = " + Game.instance.gameData.user.session, noir);
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "uniqueIdentifier = " + NativeInterface.instance.GetAndroidID(), noir);
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "user = " + Game.instance.gameData.user, noir);
-            x += size;
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "deviceModel/deviceName/deviceType = " + SystemInfo.deviceModel + "/" + SystemInfo.deviceName + "/" + SystemInfo.deviceType, noir);
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "session = " + Game.instance.gameData.user.session, noir);
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "uniqueIdentifier = " + NativeInterface.instance.GetAndroidID(), noir);
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "user = " + Game.instance.gameData.user, noir);
+            labelY += size;
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "deviceModel/deviceName/deviceType = " + SystemInfo.deviceModel + "/" + SystemInfo.deviceName + "/" + SystemInfo.deviceType, noir);
 
-            x += size;
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "AuthenticateInterface = " + AuthenticateInterface.status, noir);
+            labelY += size;
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "AuthenticateInterface = " + AuthenticateInterface.status, noir);
 
-            x += size;
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "IAPInterface = " + IAPInterface.status + " (" + IAPInterface.instance.GetInternalStatus() + ")", noir);
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "IAPInterface.error = " + IAPInterface.instance.error, noir);
-            x += size;
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "PushInterface = " + PushInterface.status, noir);
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "PushInterface.pushToken = " + PushInterface.pushToken, noir);
+            labelY += size;
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "IAPInterface = " + IAPInterface.status + " (" + IAPInterface.instance.GetInternalStatus() + ")", noir);
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "IAPInterface.error = " + IAPInterface.instance.error, noir);
+            labelY += size;
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "PushInterface = " + PushInterface.status, noir);
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "PushInterface.pushToken = " + PushInterface.pushToken, noir);
 
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "FirebaseInterface = " + FirebaseInterface.status, noir);
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "FirebaseInterface.video_delay = " + FirebaseInterface.video_delay, noir);
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "FirebaseInterface.monetary_inflation = " + FirebaseInterface.monetary_inflation, noir);
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "FirebaseInterface = " + FirebaseInterface.status, noir);
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "FirebaseInterface.video_delay = " + FirebaseInterface.video_delay, noir);
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "FirebaseInterface.monetary_inflation = " + FirebaseInterface.monetary_inflation, noir);
 
-            x += size;
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "UnityAdsInterface.TimeToWait = " + UnityAdsInterface.instance.TimeToWait(), noir);
+            labelY += size;
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "UnityAdsInterface.TimeToWait = " + UnityAdsInterface.instance.TimeToWait(), noir);
 
-            x += size;
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "GoogleCloudInterface.working = " + GoogleCloudInterface.working, noir);
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "GoogleCloudInterface.accessToken = " + GoogleCloudInterface.accessToken, noir);
+            labelY += size;
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "GoogleCloudInterface.working = " + GoogleCloudInterface.working, noir);
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "GoogleCloudInterface.accessToken = " + GoogleCloudInterface.accessToken, noir);
 
-            x += size;
-            GUI.Label(Game.MyRect(5, x += size, w, 30), "winByDay = " + GameFlowService.instance.RemainingWinByDay(), noir);
+            labelY += size;
+            GUI.Label(Game.MyRect(5, labelY += size, w, 30), "winByDay = " + GameFlowService.instance.RemainingWinByDay(), noir);
 
             GUI.EndScrollView();
 
@@ -474,10 +473,9 @@ public class StateConfig : StateProcess
 
                 PlayerPrefs.SetInt("pureColor", 30);
 
-                PW_ListLevels pW_ListLevels;
-                pW_ListLevels = PW_ListLevels.LoadFile(LIST_LEVEL_TYPE.LOCAL);
-                Data.instance.SetListLevels(pW_ListLevels);
-                pW_ListLevels.SaveFile();
+                PW_ListLevels localLevels = PW_ListLevels.LoadFile(LIST_LEVEL_TYPE.LOCAL);
+                Data.instance.SetListLevels(localLevels);
+                localLevels.SaveFile();
             }
 
             if (GameFlowService.instance.IsUnlocked(FLOW.SILVER_VERSION) == true)
@@ -559,7 +557,7 @@ public class StateConfig : StateProcess
                 Game.instance.gameData.debugMode = !Game.IsDebugMode;
             }
 
-            h = x + (size * 3);
+            h = labelY + (size * 3);
         }
 
         // Button SHOW/HIDE
@@ -639,9 +637,9 @@ public class StateConfig : StateProcess
 
         // See formula in the diagram above
         float finalPos = 0.5f * pt.rect.height + heightPointsDiff.y;
-        float timeToMove = Mathf.Max(0, finalPos - 0.5f * (pt.rect.height - rt.rect.height));
+        float offsetY = Mathf.Max(0, finalPos - 0.5f * (pt.rect.height - rt.rect.height));
 
-        rt.anchoredPosition = Vector2.up * timeToMove;
+        rt.anchoredPosition = Vector2.up * offsetY;
     }
 
     private void CheckKeyResult(bool success)

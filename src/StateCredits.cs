@@ -4,7 +4,7 @@ using System;
 
 public class StateCredits : StateProcess
 {
-    private int x = 0;
+    private int debugTapCount = 0;
 
     public Text textVersion;
     public GameObject gameObject_iconLandador;
@@ -119,30 +119,30 @@ public class StateCredits : StateProcess
             Game.Punch(dialog_specialThanks);
         }
 
-        if (x % 2 == 0)
+        if (debugTapCount % 2 == 0)
         {
-            x++;
+            debugTapCount++;
         }
         else
         {
-            this.x = 0;
+            this.debugTapCount = 0;
         }
     }
 
     public void OnClickTitle()
     {
-        if (x % 2 == 1)
+        if (debugTapCount % 2 == 1)
         {
-            x++;
+            debugTapCount++;
         }
         else
         {
-            this.x = 0;
+            this.debugTapCount = 0;
         }
 
-        if (this.x > 10)
+        if (this.debugTapCount > 10)
         {
-            this.x = 0;
+            this.debugTapCount = 0;
 
             AndroidNativeFunctions.ShowToast("Debug Mode");
             AudioInterface.PlayAudio(AUDIO_TYPE.AUDIO_10_DEAD);

@@ -124,8 +124,8 @@ public class StateDebug : StateProcess
                         int g = v % 2;
                         v = (int)((v - g) / 2.0f);
                         int b = v % 2;
-                        Vector4 toto = new Vector4(r, g, b, 1);
-                        Debug.Log("i => " + toto.ToString());
+                        Vector4 color = new Vector4(r, g, b, 1);
+                        Debug.Log("i => " + color.ToString());
                     }
 
                 }
