@@ -645,7 +645,7 @@ public class StateDraw : StateProcess
     PW_Color GetWhitestPoint_MeanV( Color32[] buffer, int width, int height )
     {
 	    float EDGE = 0.00005f;
-	    int count = (int)Mathf.Max(10, (int)((float)(width)*(float)(height)*EDGE));
+	    int count = Mathf.Max(10, (int)((float)(width)*(float)(height)*EDGE));
 	    List<Vector3> colors = new List<Vector3>();
 
 	    PW_Color color = new PW_Color(buffer[0]);

@@ -282,7 +282,7 @@ public class StateListLevelsCloud : StateProcess
     {
         AudioInterface.PlayAudio(AUDIO_TYPE.AUDIO_02_JUMP_1);
 
-        sortBy = (PW_ListLevels.SORT_BY)(((int)sortBy + 1) % 10);
+        sortBy = (PW_ListLevels.SORT_BY)(((int)sortBy + 1) % (int)PW_ListLevels.SORT_BY.COUNT);
         Refresh();
     }
 

@@ -32,10 +32,10 @@ public class StatePlayCatalog:StateProcess {
 
 
 		bool medium = GameFlowService.instance.GetUnlockedSeason () > 3;
-		bool flag = false;
+		bool isNew = false;
 		if(medium) {
 			if(!PlayerPrefs.HasKey(FLOW.NORMAL.ToString())) {
-				flag = true;
+				isNew = true;
 			}
 		}
 
@@ -47,14 +47,14 @@ public class StatePlayCatalog:StateProcess {
 		flowMediumLock.SetActive (!medium);
 		float p = GameFlowService.instance.PercentTo (4, 1, 3, 1);
 		flowMediumLockText.text = p.ToString ("0%");
-		flowMediumLockNew.SetActive (flag);
+		flowMediumLockNew.SetActive (isNew);
 
 
 		bool hard = GameFlowService.instance.GetUnlockedSeason () > 4;
-		flag = false;
+		isNew = false;
 		if(hard) {
 			if(!PlayerPrefs.HasKey(FLOW.HARD.ToString())) {
-				flag = true;
+				isNew = true;
 			}
 		}
 
@@ -66,7 +66,7 @@ public class StatePlayCatalog:StateProcess {
 		flowHardLock.SetActive (!hard);
 		p = GameFlowService.instance.PercentTo (5, 1, 3, 1);
 		flowHardLockText.text = p.ToString ("0%");
-		flowHardLockNew.SetActive (flag);
+		flowHardLockNew.SetActive (isNew);
 	}
 
 	public void Refresh () {

@@ -133,10 +133,10 @@ public class StatePlayLevel : StateProcess
             dialogObjectif.SetActive(true);
             dialogObjectif.transform.localScale = Vector3.one;
             iTween.ScaleFrom(dialogObjectif, Vector3.zero, 0.5f);
-            int textureCounter = PlayerPrefs.GetInt(level.mode.ToString(), 0);
-            if(textureCounter < 4)
+            int objectiveShownCount = PlayerPrefs.GetInt(level.mode.ToString(), 0);
+            if(objectiveShownCount < 4)
             {
-                PlayerPrefs.SetInt(level.mode.ToString(), textureCounter + 1);
+                PlayerPrefs.SetInt(level.mode.ToString(), objectiveShownCount + 1);
                 buttonObjectif.SetActive(true);
             }
             else
@@ -638,9 +638,9 @@ public class StatePlayLevel : StateProcess
             OnClickRedo();
         }
         int timeSec = (int)(Time.time - startedTime);
-        int timeSec2 = timeSec % 60;
+        int seconds = timeSec % 60;
         int timeMin = timeSec / 60;
-        GUI.Label(Game.MyRect(330, 20, 140, 40), timeMin.ToString("00") + ":" + timeSec2.ToString("00"), Game.instance.playGUIStyle);
+        GUI.Label(Game.MyRect(330, 20, 140, 40), timeMin.ToString("00") + ":" + seconds.ToString("00"), Game.instance.playGUIStyle);
 
         if (level != null && level.config.mode == LEVEL_MODE.MARIO_KILL_ALL_BLUE)
         {

@@ -10,10 +10,10 @@ public abstract class StateProcess : MonoBehaviour
     public abstract void Init();
     public abstract void Exit();
 
-    public void SetExtra(System.Object obj, System.Object obj2, Type _previousState)
+    public void SetExtra(System.Object _extra, System.Object _extra2, Type _previousState)
     {
-        extra = obj;
-        extra2 = obj2;
+        extra = _extra;
+        extra2 = _extra2;
         previousState = _previousState;
     }
 

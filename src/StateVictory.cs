@@ -192,7 +192,7 @@ public class StateVictory : StateProcess
 				if (GameFlowService.instance.RemainingWinByDay() > 0)
 				{
 					this.text_remainWinByDay.gameObject.SetActive(true);
-					this.text_remainWinByDay.text = "(" + (GameFlowService.instance.RemainingWinByDay() - 1).ToString() + "/" + 5 + ")";
+					this.text_remainWinByDay.text = "(" + (GameFlowService.instance.RemainingWinByDay() - 1).ToString() + "/" + GameFlowService.WIN_BY_DAY + ")";
 					this.AddDiamonds(10);
 					this.ShowRewardButton(FirebaseInterface.video_reward_enable);
 				}
@@ -284,7 +284,7 @@ public class StateVictory : StateProcess
 			this.gameObject_heart.SetActive(false);
 			for (int i = 0; i < 3; i++)
 			{
-				this.imageRate[i].rectTransform.sizeDelta = new Vector2((float)((starsLeft-- <= 0) ? 0 : 38), 38f);
+				this.imageRate[i].rectTransform.sizeDelta = new Vector2((starsLeft-- <= 0) ? 0f : STAR_SIZE, STAR_SIZE);
 			}
 		}
 		else if (this.level.status == PW_Level.STATUS.PUBLISHED)
@@ -565,7 +565,7 @@ public class StateVictory : StateProcess
 	{
 		if (level.status == PW_Level.STATUS.CAMPAIGN)
 		{
-			if ((float)level.myRating == 3f && level.campaign == "S01E01")
+			if (level.myRating == 3f && level.campaign == "S01E01")
 			{
 				SteamInterface.Instance.UnlockAchievement(1);
 			}
@@ -709,7 +709,7 @@ public class StateVictory : StateProcess
 		if (level.difficulty == PW_Level.DIFFICULTY.HARD)
 		{
 			SteamInterface.Instance.UnlockAchievement(31);
-			if ((float)level.myRating == 3f)
+			if (level.myRating == 3f)
 			{
 				SteamInterface.Instance.UnlockAchievement(32);
 			}

@@ -130,7 +130,7 @@ public class TextureScale2
                 }
                   
                 //*** Average Color
-                aColor[i] = oColorTemp / (float)xGridCount;
+                aColor[i] = oColorTemp / xGridCount;
             }
         }
  
